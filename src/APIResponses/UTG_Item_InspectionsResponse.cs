@@ -99,10 +99,11 @@ namespace VelteVel.APIResponses
                 // Step 3: Map Measurement table entries for this inspection
                 if (measurementTable != null)
                 {
-                    // Measurements are matched on UTGInspectionId alone, so an inspection with id
-                    // 42 uses the filter "UTGInspectionId = 42". The measurement table must have
-                    // that column, or Select throws.
-                    var measurements = measurementTable.Select($"UTGInspectionId = {inspection.UTGInspectionId}");
+                    // An inspection with id 42 uses the filter "UTGInspectionId = 42"; one not yet
+                    // on the server (id 0) takes the measurements linked by LocalUTGInspectionId =
+                    // its SyncId, unquoted as in the picture match below. A column missing from the
+                    // measurement table makes Select throw.
+                    var measurements = measurementTable.Select(inspection.UTGInspectionId > 0 ? $"UTGInspectionId = {inspection.UTGInspectionId}" : "LocalUTGInspectionId = " + inspection.SyncId);
                     foreach (DataRow measurementRow in measurements)
                     {
                         // One measurement per matched row. Unlike the inspection, DBNull text here

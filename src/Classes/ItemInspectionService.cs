@@ -851,7 +851,7 @@ VALUES
                         unsyncedInspections.Add(inspection);
                     }
 
-                    var payload = new { PipeItemInspectionscsList = unsyncedInspections };
+                    var payload = new { Pipe_Item_InspectionscsList = unsyncedInspections };
                     string jsonPayload = JsonConvert.SerializeObject(payload);
                     StringContent content = new StringContent(jsonPayload, System.Text.Encoding.UTF8, "application/json");
 
@@ -1069,6 +1069,7 @@ VALUES
                 string apiUrl = Properties.Settings.Default.IP + "/api/UTGItemInspections/saveUTGItemInspections";
 
                 List<UTG_Item_InspectionsResponse.UTG_Item_Inspections> activeItems = new List<UTG_Item_InspectionsResponse.UTG_Item_Inspections>();
+                var notSyncedIds = DataAccess.GetDataTable("SELECT SyncId FROM UTGInspections WHERE SyncStatus = 'NOT SYNCED' AND SubCategoryId = 71").Rows.Cast<DataRow>().Select(r => r["SyncId"].ToString()).ToList();
 
                 if (UTGInspectionItems.DisplayList == null)
                 {
@@ -1077,14 +1078,14 @@ VALUES
                     if (activeItems != null && activeItems.Count > 0)
                         activeItems = activeItems
                             .Where(item => !IsItemSoftDeletedUTG(item) &&
-                                          item.UTGInspectionId == 0 &&
+                                          (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
                                           item.SubcategoryId == 71)
                             .ToList();
                 }
                 else
                     activeItems = UTGInspectionItems.DisplayList
                         .Where(item => !IsItemSoftDeletedUTG(item) &&
-                                      item.UTGInspectionId == 0 &&
+                                      (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
                                       item.SubcategoryId == 71)
                         .ToList();
 
@@ -2055,6 +2056,7 @@ VALUES
                 string apiUrl = Properties.Settings.Default.IP + "/api/UTGItemInspections/saveUTGItemInspections";
 
                 List<PipeVisual_Inspection_Response.Pipe_Visual_Inspections> activeItems = new List<PipeVisual_Inspection_Response.Pipe_Visual_Inspections>();
+                var notSyncedIds = DataAccess.GetDataTable("SELECT SyncId FROM UTGInspections WHERE SyncStatus = 'NOT SYNCED' AND SubCategoryId = 73").Rows.Cast<DataRow>().Select(r => r["SyncId"].ToString()).ToList();
 
                 if (PipeVisualInspection.DisplayList == null)
                 {
@@ -2063,14 +2065,14 @@ VALUES
                     if (activeItems != null && activeItems.Count > 0)
                         activeItems = activeItems
                             .Where(item => !IsItemSoftDeletedPipingVisual(item) &&
-                                          item.UTGInspectionId == 0 &&
+                                          (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
                                           item.SubcategoryId == 73)
                             .ToList();
                 }
                 else
                     activeItems = PipeVisualInspection.DisplayList
                         .Where(item => !IsItemSoftDeletedPipingVisual(item) &&
-                                      item.UTGInspectionId == 0 &&
+                                      (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
                                       item.SubcategoryId == 73)
                         .ToList();
 
@@ -2869,8 +2871,6 @@ AND (pic.IsDeleted = 0 OR pic.IsDeleted IS NULL)";
 
                     if (response.IsSuccessStatusCode)
                     {
-                        await GetOperationalDataApi();
-
                         MyMessage.Show("Success", "Operational Data Item Deleted Successfully!", "Done", 1);
                         return true;
                     }

@@ -5,6 +5,15 @@ namespace VelteVel.Classes
 {
     internal static class MyMessage
     {
+        // Seconds the box stays open (0 waits for OK), passed as autoCloseSeconds.
+        public static class MessageType
+        {
+            public const int error = 0;
+            public const int warning = 0;
+            public const int info = 3;
+            public const int success = 3;
+        }
+
         public static void Show(string Title, string Body, string Image, int autoCloseSeconds = 0)
         {
             MyMessageBox objM = new MyMessageBox(Title, Body, false, autoCloseSeconds);

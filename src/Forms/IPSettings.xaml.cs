@@ -22,8 +22,7 @@ namespace VelteVel.Forms
 
             // Set settings file path
             settingsFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ValroNix");
-            // This is the same ValroNix folder as the database. This window never creates it, so
-            // if it is missing the save fails and the error is shown.
+            // This is the same ValroNix folder as the database, which App creates at start.
             settingsFilePath = Path.Combine(settingsFolderPath, "Settings.config");
 
             // Load IP address from settings file if available

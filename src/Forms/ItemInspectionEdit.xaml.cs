@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static VelteVel.APIResponses.IDCoatingConditionResponse;
 
 namespace VelteVel.Forms
 {
@@ -269,11 +268,11 @@ namespace VelteVel.Forms
                 // to it must match a placeholder in that statement's text.
                 List<System.Data.SQLite.SQLiteParameter> paramlist = new List<System.Data.SQLite.SQLiteParameter>();
 
-                // Records created by the new-record path in btnSave_Click arrive here with
-                // PipeItemInspectionId forced to 0 and are inserted. Any other id is treated as a
-                // row that already exists locally and is updated. Both branches write SyncStatus
+                // Records created by the new-record path in btnSave_Click (Checker 1) are
+                // inserted. An edit (Checker 0) updates the row that already exists locally,
+                // whatever its id. Both branches write SyncStatus
                 // "NOT SYNCED", while rows reloaded from the server are written as "SYNCED".
-                if (selectedRow.PipeItemInspectionId == 0)
+                if (Checker == 1)
                 {
                     var query1 = @"
                             INSERT INTO Pipe_Item_Inspections (
@@ -958,9 +957,9 @@ namespace VelteVel.Forms
                             }
 
                             selectedRow.SyncId = lastSyncId;
-                            // Zero sends SaveLocally down its INSERT branch when the device is
-                            // offline. An edit of an existing record keeps its id and takes the
-                            // UPDATE branch.
+                            // A new record has no server id yet. SaveLocally inserts it because
+                            // Checker is 1; an edit of an existing record keeps its id and takes
+                            // the UPDATE branch.
                             selectedRow.PipeItemInspectionId = 0;
 
                             // Creator and modifier are both the logged-in user, and both

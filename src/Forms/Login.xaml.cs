@@ -53,7 +53,7 @@ namespace VelteVel.Forms
             
 
 
-            settingsFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SkyDrillPipeInsp");
+            settingsFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ValroNix");
             settingsFilePath = Path.Combine(settingsFolderPath, SettingsFileName);
             Loaded += Login_Loaded;
         }
@@ -603,7 +603,7 @@ namespace VelteVel.Forms
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            Close();
+            Application.Current.Shutdown();
         }
 
         private async void btnLogin_Click(object sender, RoutedEventArgs e)
@@ -693,6 +693,6 @@ namespace VelteVel.Forms
             AdminLogin.ShowDialog();
         }
 
-        private static readonly string SettingsFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SkyDrillPipeInsp", "Settings.config");
+        private static readonly string SettingsFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ValroNix", "Settings.config");
     }
 }

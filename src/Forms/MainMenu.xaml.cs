@@ -77,7 +77,7 @@ namespace VelteVel.Forms
             }
             catch (Exception ex)
             {
-                MyMessage.Show("Exception", ex.Message, "Error", MessageType.Error);
+                MyMessage.Show("Exception", ex.Message, "Error", MyMessage.MessageType.error);
             }
         }
         /// <summary>
@@ -123,7 +123,7 @@ namespace VelteVel.Forms
             }
             catch (Exception ex)
             {
-                MyMessage.Show("Exception", ex.Message, "Error", MessageType.Error);
+                MyMessage.Show("Exception", ex.Message, "Error", MyMessage.MessageType.error);
             }
         }
         private void BtnRigs_Click(object sender, RoutedEventArgs e)
@@ -180,7 +180,7 @@ namespace VelteVel.Forms
             }
             catch (Exception ex)
             {
-                MyMessage.Show("Exception", ex.Message, "Error", MessageType.Error);
+                MyMessage.Show("Exception", ex.Message, "Error", MyMessage.MessageType.error);
             }
         }
 

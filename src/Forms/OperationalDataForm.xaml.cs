@@ -1,7 +1,6 @@
 using Microsoft.Win32;
-using VelteVel.APIResponses.OperationalDataResponse;
+using static VelteVel.APIResponses.OperationalDataResponse;
 using VelteVel.Classes;
-using VelteVel.Windows;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -373,10 +372,10 @@ public partial class OperationalDataForm : Window
                 });
             }
 
-            // The server receives one record wrapped in a list, e.g. {"OperationalDatas":[{...}]}.
+            // The server receives one record wrapped in a list, e.g. {"OperDataList":[{...}]}.
             var payload = new
             {
-                OperationalDatas = new ObservableCollection<OperationalData> { operationalData }
+                OperDataList = new ObservableCollection<OperationalData> { operationalData }
             };
             string jsonPayload = JsonConvert.SerializeObject(payload);
             var content = new StringContent(jsonPayload, Encoding.UTF8, "application/json");
@@ -482,6 +481,7 @@ public partial class OperationalDataForm : Window
                                                         VALUES
                                                         (@OperationalDataId,@LocalOperationalDataId, @ExtDiameter, @TNominal,@TMinimum, @CreatedBy, @ModifiedBy, @CreatedOn, @ModifiedOn, @SyncId, @SyncStatus, @IsUpdated, @IsDeleted);";
                         DataAccess.ExecuteSQLParameterized(insertMeasQuery, measurementParameters);
+                        syncIdMeasurement = (long.Parse(syncIdMeasurement) + 1).ToString();
                     }
                 }
                 else if (Checker == 0)
@@ -954,7 +954,7 @@ public partial class OperationalDataForm : Window
     }
 
     /// <summary>
-    /// Removes rows outright by ODMId. The offline soft delete below is used instead when the
+    /// Removes rows outright by LocalODMId. The offline soft delete below is used instead when the
     /// server still holds the row.
     /// </summary>
     private async Task DeleteRecordFromDatabase(List<OperationalDataMeasurement> selectedOD)
@@ -965,9 +965,9 @@ public partial class OperationalDataForm : Window
             {
                 await connection.OpenAsync();
                 // The ids are ints, so the list holds only digits, minus signs and commas. For
-                // example, ODMIds 5 and 9 give "IN (5,9)".
-                string operationalDataId = string.Join(",", selectedOD.Select(w => w.ODMId));
-                string deleteQuery = $"DELETE FROM OperationalDataMeasurement WHERE ODMId IN ({operationalDataId})";
+                // example, LocalODMIds 5 and 9 give "IN (5,9)".
+                string operationalDataId = string.Join(",", selectedOD.Select(w => w.LocalODMId));
+                string deleteQuery = $"DELETE FROM OperationalDataMeasurement WHERE LocalODMId IN ({operationalDataId})";
                 using (SQLiteCommand command = new SQLiteCommand(deleteQuery, connection))
                 {
                     await command.ExecuteNonQueryAsync();

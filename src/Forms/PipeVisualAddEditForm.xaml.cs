@@ -1,14 +1,11 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using VelteVel.APIResponses;
-using VelteVel.APIResponses.InternalRigLocationResponse;
-using VelteVel.APIResponses.PipeVisual_Inspection_Response;
-using VelteVel.APIResponses.RigLocationResponse;
-using VelteVel.APIResponses.UTG_DataAqusition_Obj;
-using VelteVel.APIResponses.UTG_Inspectionsview_Response;
-using VelteVel.APIResponses.UTG_ItemTypes_Response;
-using VelteVel.APIResponses.UTG_Manufacturer_Response;
-using VelteVel.APIResponses.UTG_Standards_Response;
+using static VelteVel.APIResponses.InternalRigLocationResponse;
+using static VelteVel.APIResponses.PipeVisual_Inspection_Response;
+using static VelteVel.APIResponses.UTG_ItemTypes_Response;
+using static VelteVel.APIResponses.UTG_Manufacturer_Response;
+using static VelteVel.APIResponses.UTG_Standards_Response;
 using VelteVel.Classes;
 using VelteVel.Properties;
 using System;
@@ -1569,13 +1566,13 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                 if (inspectionId != 0)
                 {
-                    query = @"SELECT SyncId, PictureId, PicturePath, Picture, UTGInspectionId, ImageBase64, CreatedOn, ModifiedOn, ThumbnailPath, CreatedById, ModifiedById, Comments FROM UTG_InspectionItem_Pictures WHERE UTGInspectionId = @InspectionId";
+                    query = @"SELECT SyncId, PictureId, PicturePath, Picture, UTGInspectionId, ImageBase64, CreatedOn, ModifiedOn, ThumbnailPath, CreatedById, ModifiedById, Comments, IsDeleted FROM UTG_InspectionItem_Pictures WHERE UTGInspectionId = @InspectionId AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     command.CommandText = query;
                     command.Parameters.AddWithValue("@InspectionId", inspectionId);
                 }
                 else
                 {                
-                    query = @"SELECT SyncId, PictureId, PicturePath, Picture, UTGInspectionId, ImageBase64, CreatedOn, ModifiedOn, ThumbnailPath, CreatedById, ModifiedById, Comments FROM UTG_InspectionItem_Pictures WHERE UTGItemMasterId = @UTGItemMasterId";
+                    query = @"SELECT SyncId, PictureId, PicturePath, Picture, UTGInspectionId, ImageBase64, CreatedOn, ModifiedOn, ThumbnailPath, CreatedById, ModifiedById, Comments, IsDeleted FROM UTG_InspectionItem_Pictures WHERE UTGItemMasterId = @UTGItemMasterId AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     command.CommandText = query;                   
                     command.Parameters.AddWithValue("@UTGItemMasterId", syncId);
                 }
@@ -1603,6 +1600,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         CreatedById = reader["CreatedById"] != DBNull.Value ? reader["CreatedById"].ToString() : string.Empty,
                         ModifiedById = reader["ModifiedById"] != DBNull.Value ? reader["ModifiedById"].ToString() : string.Empty,
                         Comments = reader["Comments"] != DBNull.Value ? reader["Comments"].ToString() : string.Empty,
+                        IsDeleted = reader["IsDeleted"] != DBNull.Value ? Convert.ToInt32(reader["IsDeleted"]) : 0,
                     };
                     pictures.Add(picture);
                 }

@@ -2,7 +2,7 @@ using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using VelteVel.APIResponses;
-using VelteVel.APIResponses.OperationalDataResponse;
+using static VelteVel.APIResponses.OperationalDataResponse;
 using VelteVel.Classes;
 using VelteVel.Properties;
 using System;
@@ -513,13 +513,13 @@ namespace VelteVel.Forms {
         /// </summary>
         public void SaveLocally() {
             try {
-                string nextSyncId = "1";
+                long nextSyncId = 1;
                 using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString)) {
                     connection.Open();
-                    // This is read once per call, so every measurement insert below that writes a
-                    // SyncId uses the same value. Example: if the highest existing SyncId is 17,
-                    // three new rows all get "18".
-                    nextSyncId = GetNextSyncIdFromOperationalDataMeasurement(connection);
+                    // This is read once per call, and each measurement insert below that writes a
+                    // SyncId takes the next value. Example: if the highest existing SyncId is 17,
+                    // three new rows get "18", "19" and "20".
+                    nextSyncId = long.Parse(GetNextSyncIdFromOperationalDataMeasurement(connection));
                 }
                 if (selectedRow.UTGInspectionId == 0) {
                     if (isAdding) {
@@ -734,7 +734,7 @@ WHERE SyncId = @SyncId";
                                     new SQLiteParameter("@ModifiedOn", measurement.ModifiedOn),
                                     new SQLiteParameter("@CreatedBy", measurement.CreatedBy),
                                     new SQLiteParameter("@ModifiedBy", measurement.ModifiedBy),
-                                    new SQLiteParameter("@SyncId", nextSyncId)
+                                    new SQLiteParameter("@SyncId", (nextSyncId++).ToString())
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(insertMeasurementQuery, measurementInsertParameters);
@@ -879,7 +879,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     // In this branch, measurements are written only when at least one row has no
                     // server id yet; if every row has one, none is written here. Inside the loop,
                     // a row with a local id and no server id is updated by SyncId, and every other
-                    // row is inserted with the shared nextSyncId.
+                    // row is inserted with its own next SyncId.
                     if (selectedRow.UTGMeasurements.Any(m => m.UTGMeasurementId == 0) && selectedRow.UTGInspectionId != 0) {
 
                         foreach (var measurement in selectedRow.UTGMeasurements) {
@@ -923,6 +923,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     new SQLiteParameter("@ModifiedOn", measurement.ModifiedOn),
                     new SQLiteParameter("@CreatedBy", measurement.CreatedBy),
                     new SQLiteParameter("@ModifiedBy", measurement.ModifiedBy),
+                    new SQLiteParameter("@SyncId", measurement.SyncId),
                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateMeasurementQuery, updateParameters);
@@ -956,7 +957,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                 new SQLiteParameter("@ModifiedOn", measurement.ModifiedOn),
                 new SQLiteParameter("@CreatedBy", measurement.CreatedBy),
                 new SQLiteParameter("@ModifiedBy", measurement.ModifiedBy),
-                new SQLiteParameter("@SyncId", nextSyncId)
+                new SQLiteParameter("@SyncId", (nextSyncId++).ToString())
             };
 
                                 DataAccess.ExecuteSQLParameterized(insertMeasurementQuery, measurementInsertParameters);

@@ -688,8 +688,7 @@ namespace VelteVel.UserControls
                         await PipeRangesAPI();
                         UpdateLoadingStep();
                         MyMessage.Show("Pipe Ranges", Number.ToString() + " Pipe Ranges Fetched Successfully", "Done", 1);
-                        GetInspectiorsAPI();
-                        UpdateLoadingStep();
+                        await InspectorsApi();
                         await WellsApi();
                         UpdateLoadingStep();
                         MyMessage.Show("Wells", Number.ToString() + " Wells Fetched Successfully", "Done", 1);

@@ -1143,6 +1143,10 @@ namespace VelteVel.UserControls
             {
                 isCtrlPressed = true;
             }
+            else if ((Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.Control)
+            {
+                isCtrlPressed = false;
+            }
             if (isCtrlPressed && e.Key == Key.C)
             {
                 CopySelectedRow();
@@ -1488,7 +1492,7 @@ namespace VelteVel.UserControls
                     ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {opData.OperationalDataId}"
                     : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {opData.LocalOperationalDataId}";
                     DataTable dataTable = DataAccess.GetDataTable(query);
-                    opData.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
+                    OPD.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
 
 
                     foreach (DataRow row in dataTable.Rows)
@@ -1497,7 +1501,7 @@ namespace VelteVel.UserControls
                         // stored as new rows, and they keep the source row's SyncId.
                         // Convert.ToDateTime throws on DBNull, so CreatedOn and ModifiedOn must be
                         // set in every row read.
-                        opData.OperationalDataMeasurement.Add(new APIResponses.OperationalDataResponse.OperationalDataMeasurement
+                        OPD.OperationalDataMeasurement.Add(new APIResponses.OperationalDataResponse.OperationalDataMeasurement
                         {
                             ODMId = 0,
                             OperationalDataId = 0,
@@ -1556,12 +1560,12 @@ namespace VelteVel.UserControls
                     ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {row.OperationalDataId}"
                     : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {row.LocalOperationalDataId}";
                     DataTable dataTable = DataAccess.GetDataTable(query);
-                    row.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
+                    opData.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
 
 
                     foreach (DataRow datarow in dataTable.Rows)
                     {
-                        row.OperationalDataMeasurement.Add(new APIResponses.OperationalDataResponse.OperationalDataMeasurement
+                        opData.OperationalDataMeasurement.Add(new APIResponses.OperationalDataResponse.OperationalDataMeasurement
                         {
                             ODMId = 0,
                             OperationalDataId = 0,
@@ -2111,12 +2115,12 @@ namespace VelteVel.UserControls
                             // First delete the measurements
                             string deleteMeasurementsQuery = @"
                         DELETE FROM OperationalDataMeasurement 
-                        WHERE LocalOperationalDataId = @SyncId 
+                        WHERE LocalOperationalDataId = @LocalOperationalDataId 
                            OR OperationalDataId = @OperationalDataId";
 
                             using (var command = new SQLiteCommand(deleteMeasurementsQuery, connection, transaction))
                             {
-                                command.Parameters.AddWithValue("@SyncId", item.SyncId);
+                                command.Parameters.AddWithValue("@LocalOperationalDataId", item.LocalOperationalDataId);
                                 command.Parameters.AddWithValue("@OperationalDataId", item.OperationalDataId);
                                 await command.ExecuteNonQueryAsync();
                             }
@@ -2232,12 +2236,12 @@ namespace VelteVel.UserControls
                                               ModifiedOn = @ModifiedOn,
                                               ModifiedBy = @ModifiedBy,
                                               SyncStatus = 'NOT SYNCED'
-                                          WHERE (OperationalDataId = @OperationalDataId OR LocalOperationalDataId = @SyncId)";
+                                          WHERE (OperationalDataId = @OperationalDataId OR LocalOperationalDataId = @LocalOperationalDataId)";
 
                         using (var command = new SQLiteCommand(updateMeasurementsQuery, connection))
                         {
                             command.Parameters.AddWithValue("@OperationalDataId", item.OperationalDataId);
-                            command.Parameters.AddWithValue("@SyncId", item.SyncId);
+                            command.Parameters.AddWithValue("@LocalOperationalDataId", item.LocalOperationalDataId);
                             command.Parameters.AddWithValue("@ModifiedOn", DateTime.Now.ToString());
                             command.Parameters.AddWithValue("@ModifiedBy", LoginModel.ID);
                             await command.ExecuteNonQueryAsync();

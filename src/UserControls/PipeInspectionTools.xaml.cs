@@ -26,6 +26,7 @@ namespace VelteVel.UserControls
     public partial class PipeInspectionTools : System.Windows.Controls.UserControl
     {
         public int inspectionId { get; set; }
+        public string inspectionSyncId { get; set; }
 
         public bool IsEditMode { get; set; }
 
@@ -215,6 +216,7 @@ namespace VelteVel.UserControls
         private async void LoadInspectionToolsAsync()
         {
             var tools = await GetInspectionToolsFromLocalDatabaseAsync();
+            allInspectionList = tools;
             foreach (var tool in tools)
             {
                 syncLablColorChanged();
@@ -494,10 +496,11 @@ namespace VelteVel.UserControls
         //Edit the Inspection by clicking 'Edit Btn'
         private void InspectionToolEditBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The button's DataContext is the row's item, taken from the cell template. The id is
-            // kept in inspectionId for saveInspectionBtn_Click.
+            // The button's DataContext is the row's item, taken from the cell template. The id
+            // and SyncId are kept in inspectionId and inspectionSyncId for saveInspectionBtn_Click.
             var editInspection = ((Button)sender).DataContext as PipeInspectionToolsResponse.InspectionList;
             inspectionId = editInspection.InspectionToolId;
+            inspectionSyncId = editInspection.SyncId;
             txtInspectionName.Text = editInspection.Name;
             txtSerialNumber.Text = editInspection.SerialNumber;
             txtModel.Text = editInspection.Model;
@@ -538,9 +541,7 @@ namespace VelteVel.UserControls
                         return;
                     }
 
-                    // This returns an empty string when no row has this InspectionToolId. The
-                    // offline UPDATE then matches no row.
-                    var existingSyncId = await GetSyncIdForInspectionIdAsync(inspectionId);
+                    var existingSyncId = inspectionSyncId;
 
                     // When online the edit is only POSTed. The local row is rewritten by the
                     // LoadInspectionDetails reload further down, which replaces the table with the
@@ -879,8 +880,6 @@ namespace VelteVel.UserControls
             if (string.IsNullOrWhiteSpace(searchText))
             {
 
-                // allInspectionList is assigned only in GetAllPipeInspectionToolsDetails.
-                // Searching shows nothing loaded by LoadInspectionToolsAsync alone.
                 pipeInspectionToolsDataGrid.ItemsSource = allInspectionList;
                 inspectionsCount.Text = pipeInspectionToolsDataGrid.Items.Count.ToString();
             }

@@ -9,6 +9,7 @@ using System.Data;
 using VelteVel.APIResponses;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -16,7 +17,7 @@ using VelteVel.Classes;
 using VelteVel.Properties;
 using VelteVel.Forms;
 using System.ComponentModel;
-using VelteVel.APIResponses.WellResponse;
+using static VelteVel.APIResponses.WellResponse;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -76,9 +77,6 @@ namespace VelteVel.UserControls
         public PipeItemInspection()
         {
             InitializeComponent();
-            // EPPlus refuses to open a package until a license context is set. Setting it here,
-            // before any import, covers ReadExcelFile.
-            ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
 
             InspectionList = FetchDataFromSQLiteForGrid();
             Well = RetrieveValuesForCombo("select DISTINCT * from Well");
@@ -1658,6 +1656,8 @@ namespace VelteVel.UserControls
                     // Delete items with server ID from server
                     if (itemsWithServerId.Any())
                         await DeleteRecordFromServer(itemsWithServerId.Select(x => x.PipeItemInspectionId).ToList());
+                    if (itemsWithServerId.Any())
+                        await DeleteRecordFromDatabase(itemsWithServerId);
 
                     // Hard delete items without server ID from database (they only exist locally)
                     if (itemsWithoutServerId.Any())
@@ -2024,7 +2024,7 @@ namespace VelteVel.UserControls
                 // Only the first worksheet is read. Row 1 supplies the column names from each
                 // cell's displayed text. Two identical header texts make Columns.Add throw
                 // DuplicateNameException.
-                ExcelWorksheet worksheet = excelPackage.Workbook.Worksheets[0];
+                ExcelWorksheet worksheet = excelPackage.Workbook.Worksheets.First();
 
                 // Assuming the first row contains column headers
                 bool hasHeaderRow = true;

@@ -20,16 +20,12 @@ using VelteVel.Forms;
 using VelteVel.Classes;
 using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
-using VelteVel.Models;
 using VelteVel.APIResponses;
 using static VelteVel.APIResponses.PipeVisual_Inspection_Response;
 using System.Windows.Media.Animation;
-using VelteVel.APIResponses.Vendors;
-using VelteVel.APIResponses.BOX_Thread_Inspections;
 using VelteVel.Properties;
-using VelteVel.APIResponses.Dokol_Caliper_Response;
-using VelteVel.APIResponses.UTG_Standards_Response;
-using VelteVel.APIResponses.UTG_Manufacturer_Response;
+using static VelteVel.APIResponses.UTG_Standards_Response;
+using static VelteVel.APIResponses.UTG_Manufacturer_Response;
 using MaterialDesignThemes.Wpf;
 
 namespace VelteVel.UserControls
@@ -789,10 +785,9 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         if (MyDataGrid.SelectedItem != null)
                         {
                             selectedRow = MyDataGrid.SelectedItem as Pipe_Visual_Inspections;
-                            // Unlike PipeItemEditBtn_Click, isEditing and isAdding keep the form's
-                            // defaults and LoadImages is not called.
+                            // Unlike PipeItemEditBtn_Click, LoadImages is not called.
                             var detailsNavigation = new PipeVisualAddEditForm(selectedRow);
-                            detailsNavigation.DataContext = DataContext;
+                            detailsNavigation.isEditing = true;
                             detailsNavigation.ShowDialog();
                             // ShowDialog blocks until the form closes, so this reload sees what
                             // the form stored.
@@ -819,7 +814,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     {
                         selectedRow = MyDataGrid.SelectedItem as Pipe_Visual_Inspections;
                         var detailsNavigation = new PipeVisualAddEditForm(selectedRow);
-                        detailsNavigation.DataContext = DataContext;
+                        detailsNavigation.isEditing = true;
                         detailsNavigation.ShowDialog();
                         DisplayList = FetchDataFromSQLiteForGrid();
                         MyDataGrid.ItemsSource = DisplayList;
@@ -868,7 +863,6 @@ WHERE UTGInspectionId = @UTGInspectionId";
             try
             {
                 var detailsNavigation = new PipeVisualAddEditForm(new Pipe_Visual_Inspections());
-                detailsNavigation.DataContext = DataContext;
 
                 detailsNavigation.isAdding = true;
                 detailsNavigation.isEditing = false;
@@ -1339,7 +1333,6 @@ WHERE UTGInspectionId = @UTGInspectionId";
                             detailsNavigation.isEditing = true;
                             detailsNavigation.isAdding = false;
                             detailsNavigation.LoadImages(selectedRow.UTGInspectionId, selectedRow.SyncId);
-                            detailsNavigation.DataContext = DataContext;
                             detailsNavigation.ShowDialog();
                             syncLablColorChanged();
                            
@@ -1358,7 +1351,6 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         detailsNavigation.isEditing = true;
                         detailsNavigation.isAdding = false;
                         detailsNavigation.LoadImages(selectedRow.UTGInspectionId, selectedRow.SyncId);
-                        detailsNavigation.DataContext = DataContext;
                         detailsNavigation.ShowDialog();
                         syncLablColorChanged();
                         RefreshDataGrid();
@@ -1412,7 +1404,6 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                     var detailsNavigation = new PipeVisualAddEditForm(newRow);
                     detailsNavigation.Checker = 1;
-                    detailsNavigation.DataContext = DataContext;
                     detailsNavigation.isEditing = false;
                     detailsNavigation.isAdding = true;
                     detailsNavigation.ShowDialog();
@@ -1448,7 +1439,6 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                     var detailsNavigation = new PipeVisualAddEditForm(newRow);
                     detailsNavigation.Checker = 1;
-                    detailsNavigation.DataContext = DataContext;
                     detailsNavigation.isEditing = false;
                     detailsNavigation.isAdding = true;
                     detailsNavigation.ShowDialog();

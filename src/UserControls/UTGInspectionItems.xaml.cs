@@ -1344,6 +1344,10 @@ WHERE UTGInspectionId = @UTGInspectionId";
             {
                 isCtrlPressed = true;
             }
+            else if ((Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.Control)
+            {
+                isCtrlPressed = false;
+            }
 
             if (isCtrlPressed && e.Key == Key.C)
             {
@@ -1390,6 +1394,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         {
                             selectedRow = MyDataGrid.SelectedItem as APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections;
                             var edit = new Forms.UTGItemInspectionEdit(selectedRow);
+                            edit.isEditing = true;
                             edit.DataContext = this.DataContext;
                             // The dialog is modal. The grid is rebuilt from SQLite afterwards so
                             // it shows what the dialog saved. selectedRow then refers to an object
@@ -1418,6 +1423,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     {
                         selectedRow = MyDataGrid.SelectedItem as APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections;
                         var edit = new Forms.UTGItemInspectionEdit(selectedRow);
+                        edit.isEditing = true;
                         edit.DataContext = this.DataContext;
                         edit.ShowDialog();
                         DisplayList = FetchDataFromSQLiteForGrid();
@@ -2012,9 +2018,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         edit.isAdding = false;
                         edit.LoadImages(selectedRow.UTGInspectionId, selectedRow.SyncId);
                         edit.DataContext = this.DataContext;
-                        // Show returns at once, so the grid reloads before anything is saved in
-                        // the form.
-                        edit.Show();
+                        edit.ShowDialog();
 
                         RefreshDataGrid();
                     }
@@ -2027,8 +2031,8 @@ WHERE UTGInspectionId = @UTGInspectionId";
         }
         /// <summary>
         /// The JSON round trip makes NewRow a deep copy before the measurements are reloaded. The
-        /// reloaded, id-free measurements are stored on the selected row itself. NewRow keeps the
-        /// measurements that the copy captured.
+        /// reloaded, id-free measurements are given to NewRow, so the copy saves them as new rows
+        /// and the selected row keeps its own.
         /// </summary>
         private void PipeItemCopyBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -2053,12 +2057,12 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                     DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
 
-                    selectedItem.UTGMeasurements = new ObservableCollection<APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement>();
+                    NewRow.UTGMeasurements = new ObservableCollection<APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement>();
 
                     foreach (DataRow row in dataTable.Rows)
                     {
                         // Server ids are zeroed so the copied measurements are treated as new.
-                        selectedItem.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
+                        NewRow.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
                         {
                             UTGMeasurementId = 0,
                             UTGInspectionId = 0,
@@ -2126,11 +2130,11 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                     DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
 
-                    selectedItem.UTGMeasurements = new ObservableCollection<APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement>();
+                    NewRow.UTGMeasurements = new ObservableCollection<APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement>();
 
                     foreach (DataRow row in dataTable.Rows)
                     {
-                        selectedItem.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
+                        NewRow.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
                         {
                             UTGMeasurementId = 0,
                             UTGInspectionId = 0,

@@ -2,7 +2,7 @@ using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using VelteVel.APIResponses;
-using VelteVel.APIResponses.WellResponse;
+using static VelteVel.APIResponses.WellResponse;
 using VelteVel.Classes;
 using System;
 using System.Collections.Generic;
