@@ -1938,6 +1938,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                                 selectedRow.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
                                 {                                    
                                     LocalUTGMeasurementId= row["LocalUTGMeasurementId"] != DBNull.Value ? Convert.ToInt32(row["LocalUTGMeasurementId"]) : 0,
+                                    SyncId = row["SyncId"]?.ToString(),
                                     UTGMeasurementId = row["UTGMeasurementId"] != DBNull.Value ? Convert.ToInt32(row["UTGMeasurementId"]) : 0,
                                     UTGInspectionId = row["UTGInspectionId"] != DBNull.Value ? Convert.ToInt32(row["UTGInspectionId"]) : 0,
                                     PointNPosition = row["PointNPosition"]?.ToString(),
@@ -1994,6 +1995,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                             selectedRow.UTGMeasurements.Add(new APIResponses.UTG_Item_InspectionsResponse.UTGMeasurement
                             {
                                 LocalUTGMeasurementId = row["LocalUTGMeasurementId"] != DBNull.Value ? Convert.ToInt32(row["LocalUTGMeasurementId"]) : 0,
+                                SyncId = row["SyncId"]?.ToString(),
                                 UTGMeasurementId = row["UTGMeasurementId"] != DBNull.Value ? Convert.ToInt32(row["UTGMeasurementId"]) : 0,
                                 UTGInspectionId = row["UTGInspectionId"] != DBNull.Value ? Convert.ToInt32(row["UTGInspectionId"]) : 0,
                                 PointNPosition = row["PointNPosition"]?.ToString(),
