@@ -608,9 +608,8 @@ public partial class OperationalDataForm : Window
 
                 DataAccess.ExecuteSQLParameterized(updateOperationalDataQuery, parameters);
 
-                // Measurements are written only if at least one has ODMId 0 and the parent has a
-                // server id. If every row already has an ODMId, none are touched here.
-                if (selectedRow.OperationalDataMeasurement.Any(m => m.ODMId == 0) && selectedRow.OperationalDataId != 0)
+                // Measurements are written when the parent has a server id.
+                if (selectedRow.OperationalDataId != 0)
                 {
                     foreach (OperationalDataMeasurement measurement in selectedRow.OperationalDataMeasurement)
                     {
@@ -623,9 +622,9 @@ public partial class OperationalDataForm : Window
                             connection.Open();
                             syncId = GetNextSyncIdFromOperationalDataMeasurement(connection); // Generate the SyncId
                         }
-                        // A row with a LocalODMId but no server id is updated in place by its own
-                        // SyncId. Every other row goes through the insert below.
-                        if (measurement.LocalODMId != 0 && measurement.ODMId == 0)
+                        // A row with either id set is updated in place, matched by LocalODMId. A
+                        // row with both ids at 0 goes through the insert below.
+                        if (measurement.LocalODMId != 0 || measurement.ODMId != 0)
                         {
                             string updateMeasQuery = @"
                                     UPDATE OperationalDataMeasurement
@@ -639,7 +638,7 @@ public partial class OperationalDataForm : Window
                                         SyncStatus = @SyncStatus,
                                         IsUpdated = @IsUpdated,
                                         IsDeleted = @IsDeleted
-                                    WHERE SyncId = @SyncId;";
+                                    WHERE LocalODMId = @LocalODMId;";
 
                             var measurementParameters = new List<SQLiteParameter>
                                         {
@@ -652,7 +651,7 @@ public partial class OperationalDataForm : Window
                                             new SQLiteParameter("@ModifiedBy", measurement.ModifiedBy),
                                             new SQLiteParameter("@CreatedOn", DateTime.Now),
                                             new SQLiteParameter("@ModifiedOn",DateTime.Now),
-                                            new SQLiteParameter("@SyncId", measurement.SyncId),
+                                            new SQLiteParameter("@LocalODMId", measurement.LocalODMId),
                                             new SQLiteParameter("@SyncStatus", "NOT SYNCED"),
                                             new SQLiteParameter("@IsUpdated", 1),
                                             new SQLiteParameter("@IsDeleted", DbType.AnsiString)

@@ -943,11 +943,10 @@ WHERE UTGInspectionId = @UTGInspectionId";
         public void Save()
         {
 
-            // The inspector list is a DataTable whose SQLite integer column holds long values.
-            // Unboxing needs the exact type, so the value is unboxed as long before narrowing to
-            // int.
+            // The value is a long when picked from the Inspector table, or the record's int
+            // InspectorId as FetchData set it, so it is converted rather than unboxed.
             if (CmboInspector.SelectedValue != null)
-                selectedRow.InspectorId = (int)(long)CmboInspector.SelectedValue;
+                selectedRow.InspectorId = Convert.ToInt32(CmboInspector.SelectedValue);
 
         
 

@@ -876,14 +876,13 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                     DataAccess.ExecuteSQLParameterized(query, parameters);
 
-                    // In this branch, measurements are written only when at least one row has no
-                    // server id yet; if every row has one, none is written here. Inside the loop,
-                    // a row with a local id and no server id is updated by SyncId, and every other
-                    // row is inserted with its own next SyncId.
-                    if (selectedRow.UTGMeasurements.Any(m => m.UTGMeasurementId == 0) && selectedRow.UTGInspectionId != 0) {
+                    // As in the branch above, a row with either id set is updated, matched by
+                    // LocalUTGMeasurementId, and a row with both ids at 0 is inserted with its own
+                    // next SyncId.
+                    if (selectedRow.UTGInspectionId != 0) {
 
                         foreach (var measurement in selectedRow.UTGMeasurements) {
-                            if (measurement.LocalUTGMeasurementId != 0 && measurement.UTGMeasurementId == 0) {
+                            if (measurement.LocalUTGMeasurementId != 0 || measurement.UTGMeasurementId != 0) {
                                 string updateMeasurementQuery = @"
                                     UPDATE UTGMeasurement
                                     SET
@@ -903,7 +902,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                                         ModifiedOn = @ModifiedOn,
                                         CreatedBy = @CreatedBy,
                                         ModifiedBy = @ModifiedBy
-                                    WHERE SyncId = @SyncId;";
+                                    WHERE LocalUTGMeasurementId = @LocalUTGMeasurementId;";
 
                                 List<SQLiteParameter> updateParameters = new List<SQLiteParameter>
                                 {
@@ -923,7 +922,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     new SQLiteParameter("@ModifiedOn", measurement.ModifiedOn),
                     new SQLiteParameter("@CreatedBy", measurement.CreatedBy),
                     new SQLiteParameter("@ModifiedBy", measurement.ModifiedBy),
-                    new SQLiteParameter("@SyncId", measurement.SyncId),
+                    new SQLiteParameter("@LocalUTGMeasurementId", measurement.LocalUTGMeasurementId),
                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateMeasurementQuery, updateParameters);

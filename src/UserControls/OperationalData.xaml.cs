@@ -305,8 +305,8 @@ namespace VelteVel.UserControls
         }
 
         /// <summary>
-        /// Adds the copy to DisplayList only, not to the database. Its SyncId is the highest in the
-        /// list plus one (7 gives "8"), and OperationalDataId 0 marks it as never synced.
+        /// The form stores the copy as a new record, as the Copy button opens it, and the grid is
+        /// reloaded. OperationalDataId 0 marks it as never synced.
         /// </summary>
         private void PasteSelectedRow()
         {
@@ -323,7 +323,12 @@ namespace VelteVel.UserControls
                     rw.SyncId = newSyncId;
                     rw.OperationalDataId = 0;
                     Clipboard.Clear();
-                    DisplayList.Add(rw);
+                    OperationalDataForm opFrom = new OperationalDataForm(rw);
+                    opFrom.isAdding = true;
+                    opFrom.Checker = 1;
+                    opFrom.SaveLocally();
+                    DisplayList = FetchDataFromSQLiteForGrid();
+                    MyDataGrid.ItemsSource = DisplayList;
                 }
             }
             catch (Exception)
@@ -1360,8 +1365,8 @@ namespace VelteVel.UserControls
                             // LocalOperationalDataId, which holds the parent's SyncId. Afterwards
                             // it is linked through the server id.
                             string query = selectedRow.OperationalDataId != 0
-                                ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {selectedRow.OperationalDataId}"
-                                : "SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = @SyncId";
+                                ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {selectedRow.OperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)"
+                                : "SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = @SyncId AND (IsDeleted = 0 OR IsDeleted IS NULL)";
 
                             DataTable dataTable = selectedRow.OperationalDataId != 0
                                 ? DataAccess.GetDataTable(query)
@@ -1418,12 +1423,12 @@ namespace VelteVel.UserControls
                         if (selectedRow.OperationalDataMeasurement.Any(m => m.OperationalDataId != 0) || selectedRow.OperationalDataId == 0)
                         {
                             // Query using OperationalDataId
-                            query = $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {selectedRow.OperationalDataId}";
+                            query = $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {selectedRow.OperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                         }
                         else
                         {
                             // Query using LocalOperationalDataId
-                            query = $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {selectedRow.LocalOperationalDataId}";
+                            query = $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {selectedRow.LocalOperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                         }
 
                         DataTable dataTable = DataAccess.GetDataTable(query);
@@ -1489,8 +1494,8 @@ namespace VelteVel.UserControls
 
 
                     string query = opData.OperationalDataMeasurement.Any(m => m.OperationalDataId != 0) || opData.OperationalDataId == 0
-                    ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {opData.OperationalDataId}"
-                    : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {opData.LocalOperationalDataId}";
+                    ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {opData.OperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)"
+                    : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {opData.LocalOperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     DataTable dataTable = DataAccess.GetDataTable(query);
                     OPD.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
 
@@ -1557,8 +1562,8 @@ namespace VelteVel.UserControls
                     var opData = JsonConvert.DeserializeObject<VelteVel.APIResponses.OperationalDataResponse.OperationalData>(jsonString);
 
                     string query = row.OperationalDataMeasurement.Any(m => m.OperationalDataId != 0) || row.OperationalDataId == 0
-                    ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {row.OperationalDataId}"
-                    : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {row.LocalOperationalDataId}";
+                    ? $"SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = {row.OperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)"
+                    : $"SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = {row.LocalOperationalDataId} AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     DataTable dataTable = DataAccess.GetDataTable(query);
                     opData.OperationalDataMeasurement = new ObservableCollection<APIResponses.OperationalDataResponse.OperationalDataMeasurement>();
 

@@ -424,13 +424,13 @@ namespace VelteVel.UserControls
                     // The serial number is cleared because the Sync button refuses to run while
                     // two active rows share a serial number.
                     ob.SerialNumber = string.Empty;
-                    // The pasted row is added only to DisplayList in memory and is not inserted
-                    // into SQLite. The next reload from the database, after any edit, add or
-                    // delete, no longer shows it.
+                    // The pasted row is stored as a new 'NOT SYNCED' row, and the grid is
+                    // reloaded from the database.
                     System.Windows.Clipboard.Clear();
 
-                    // Add the new instance to the DataGrid
-                    DisplayList.Add(ob);
+                    InsertIntoDatabase(ob);
+                    DisplayList = FetchDataFromSQLiteForGrid();
+                    MyDataGrid.ItemsSource = DisplayList;
 
                 }
             }
@@ -946,13 +946,17 @@ namespace VelteVel.UserControls
                     {
                         loadingGrid.Visibility = Visibility.Visible;
 
-                        // The service calls are awaited one after another in this order. An
-                        // exception in one skips the rest and is reported by the catch below.
+                        // The grid is posted first, then the service calls are awaited one after
+                        // another in this order, and the rows and grid are reloaded from the
+                        // server. An exception in one skips the rest and is reported by the catch
+                        // below.
+                        await SavePipeItemsInspectionApi();
                         await ItemInspectionService.SendUnsyncedDataAsyncForPipeItem();
                         await ItemInspectionService.SendJsonDataAsyncOperationalData();
                         await ItemInspectionService.SendJsonDataAsyncUTGInspection();
                         await ItemInspectionService.SendJsonDataAsyncPipingVisual();
                         await ItemInspectionService.UTG_Item_InspectionsApi();
+                        await GetPipeItemsInspectionApi();
                         syncLablColorChanged();
                         loadingGrid.Visibility = Visibility.Hidden;
                     }
@@ -1031,7 +1035,6 @@ namespace VelteVel.UserControls
 
 
                             ItemInspectionEdit dialog = new ItemInspectionEdit(selectedRow);
-                            dialog.DataContext = this.DataContext;
 
                             dialog.ShowDialog();
 
@@ -1068,7 +1071,6 @@ namespace VelteVel.UserControls
 
 
                         ItemInspectionEdit dialog = new ItemInspectionEdit(selectedRow);
-                        dialog.DataContext = this.DataContext;
 
                         dialog.ShowDialog();
 
@@ -1824,7 +1826,6 @@ namespace VelteVel.UserControls
                             // Unlike a double-click, this path does not reload DisplayList after
                             // the dialog closes.
                             ItemInspectionEdit dialog = new ItemInspectionEdit(selectedRow);
-                            dialog.DataContext = this.DataContext;
 
                             dialog.ShowDialog();
                         }
@@ -1844,7 +1845,6 @@ namespace VelteVel.UserControls
 
 
                         ItemInspectionEdit dialog = new ItemInspectionEdit(selectedRow);
-                        dialog.DataContext = this.DataContext;
 
                         // Offline the dialog is modeless, so this handler returns at once while
                         // the dialog stays open. Neither branch reloads the grid afterwards.
@@ -2075,8 +2075,8 @@ namespace VelteVel.UserControls
 
         public async Task<DataTable> ProcessAndUpdateExcelData(string excelFilePath)
         {
-            // The sheet must have a column headed "Well"; otherwise the row indexer below throws
-            // and the import stops.
+            // The sheet must have columns headed "Serial Number" and "Well"; otherwise the row
+            // indexer below throws and the import stops.
             DataTable dt = ReadExcelFile(excelFilePath);
 
             // Get the Well data from the database
@@ -2087,6 +2087,10 @@ namespace VelteVel.UserControls
             // Loop through each row in the Excel data and update 'wellname' column
             foreach (DataRow row in dt.Rows)
             {
+                // EPPlus includes formatted blank rows in the range; a row with no serial number
+                // gets no well lookup, so no nameless well is created.
+                if (string.IsNullOrWhiteSpace(row["Serial Number"].ToString()))
+                    continue;
                 string wellNameFromExcel = row["Well"].ToString();
                 DataRow matchingWellRecord = null;
 
@@ -2516,7 +2520,6 @@ namespace VelteVel.UserControls
                         // Pass the cloned object to the ItemInspectionEdit dialog
                         ItemInspectionEdit dialog = new ItemInspectionEdit(clonedObject);
                         dialog.Checker = 1;
-                        dialog.DataContext = this.DataContext;
 
                         // Show the dialog
                         dialog.ShowDialog();
@@ -2557,7 +2560,6 @@ namespace VelteVel.UserControls
                     // Pass the cloned object to the ItemInspectionEdit dialog
                     ItemInspectionEdit dialog = new ItemInspectionEdit(clonedObject);
                     dialog.Checker = 1;
-                    dialog.DataContext = this.DataContext;
 
                     // Show the dialog
                     dialog.ShowDialog();

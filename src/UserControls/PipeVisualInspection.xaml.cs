@@ -432,14 +432,16 @@ namespace VelteVel.UserControls
         {
             try
             {
-                // The new SyncId is the largest SyncId in DisplayList plus one: for "4", "9" and
-                // "12" it is "13". An empty list or a blank or non-numeric SyncId throws, and the
-                // empty catch then makes the paste do nothing. The copy is added to DisplayList
-                // only; nothing is written to the database here.
+                // As with the Copy button, the new SyncId is the next one in the whole table, and
+                // the edit form stores the copy as a new record; the grid is then reloaded.
                 if (selectedRow != null)
                 {
-                    // Increment syncId based on max value
-                    long newSyncId = DisplayList.Max(item => long.Parse(item.SyncId)) + 1;
+                    string newSyncId = "1";
+                    using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                    {
+                        connection.Open();
+                        newSyncId = GetNextSyncIdFromUTGInspections(connection);
+                    }
 
                     // Serialize selectedRow
                     string json = JsonConvert.SerializeObject(selectedRow);
@@ -448,15 +450,18 @@ namespace VelteVel.UserControls
                     var newRow = JsonConvert.DeserializeObject<Pipe_Visual_Inspections>(json);
 
                     // Update specific properties
-                    newRow.SyncId = newSyncId.ToString();
+                    newRow.SyncId = newSyncId;
                     newRow.UTGInspectionId = 0;
                     newRow.SerialNumber = string.Empty;
 
                     // Clear the clipboard in case it held mismatched WPF features
                     Clipboard.Clear();
 
-                    // Add newRow to the original list (or ObservableCollection)
-                    DisplayList.Add(newRow);
+                    var detailsNavigation = new PipeVisualAddEditForm(newRow);
+                    detailsNavigation.Checker = 1;
+                    detailsNavigation.isAdding = true;
+                    detailsNavigation.SaveLocally();
+                    RefreshDataGrid();
                 }
             }
             catch (Exception)
@@ -605,8 +610,8 @@ namespace VelteVel.UserControls
             }
         }
         /// <summary>
-        /// Every row that has a server id or a SyncId is written, not only changed ones. Rows with
-        /// a server id are stored as SYNCED and rows without one as NOT SYNCED. Nothing is
+        /// Every row that has a server id or a SyncId is written, not only changed ones, and each
+        /// is stored as NOT SYNCED, so the next upload sends it. Nothing is
         /// inserted, so a row with no matching stored row changes nothing. Each row is a separate
         /// statement, with no transaction in this method.
         /// </summary>
@@ -617,7 +622,7 @@ namespace VelteVel.UserControls
                 if (row.UTGInspectionId == 0 && string.IsNullOrWhiteSpace(row.SyncId))
                     continue;  // Skip non-edited rows
 
-                string syncstatus = row.UTGInspectionId != 0 ? "SYNCED" : "NOT SYNCED";
+                string syncstatus = "NOT SYNCED";
                 string updateQuery;
 
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>

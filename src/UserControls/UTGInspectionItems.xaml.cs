@@ -470,9 +470,8 @@ namespace VelteVel.UserControls
 
         /// <summary>
         /// The clone is deep, made by a JSON round trip, so the pasted row shares no objects with
-        /// the copied one. Its SyncId is the highest SyncId in DisplayList plus 1. For example, 3,
-        /// 7 and 12 give 13. An empty or non-numeric SyncId, or an empty list, throws, and the
-        /// catch swallows it, so nothing is pasted. The new row exists only in DisplayList.
+        /// the copied one. As with the Copy button, its SyncId is the next one in the whole table,
+        /// and the edit form stores it as a new record; the grid is then reloaded.
         /// </summary>
         private void PasteSelectedRow()
         {
@@ -480,8 +479,12 @@ namespace VelteVel.UserControls
             {
                 if (selectedRow != null)
                 {
-                    long maxSyncId = DisplayList.Max(item => long.Parse(item.SyncId));
-                    string newSyncId = (maxSyncId + 1).ToString();
+                    string newSyncId = "1";
+                    using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                    {
+                        connection.Open();
+                        newSyncId = GetNextSyncIdFromUTGInspections(connection);
+                    }
 
                     string json = JsonConvert.SerializeObject(selectedRow);
                     var NewRow = JsonConvert.DeserializeObject<APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections>(json);
@@ -490,7 +493,11 @@ namespace VelteVel.UserControls
                     NewRow.SerialNumber = string.Empty;
                     // This clears the system clipboard, not just this control's copied row.
                     Clipboard.Clear();
-                    DisplayList.Add(NewRow);
+                    var edit = new Forms.UTGItemInspectionEdit(NewRow);
+                    edit.isAdding = true;
+                    edit.Checker = 1;
+                    edit.SaveLocally();
+                    RefreshDataGrid();
                 }
             }
             catch (Exception)
@@ -1906,9 +1913,8 @@ WHERE UTGInspectionId = @UTGInspectionId";
         }
         /// <summary>
         /// Before the form opens, the measurements are reloaded from SQLite into selectedRow. They
-        /// are loaded by server id, or by the local SyncId when no server id exists. No IsDeleted
-        /// filter is applied, so flagged measurements are included. DBNull text columns become
-        /// empty strings.
+        /// are loaded by server id, or by the local SyncId when no server id exists. Measurements
+        /// flagged IsDeleted are left out. DBNull text columns become empty strings.
         /// </summary>
         private void PipeItemEditBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -1926,7 +1932,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                             selectedRow = MyDataGrid.SelectedItem as APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections;
 
                             //fetch a selected item measurement info
-                            string measurementQuery = selectedRow.UTGInspectionId != 0 ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id" : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id";
+                            string measurementQuery = selectedRow.UTGInspectionId != 0 ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)" : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                             var measurementParams = new List<SQLiteParameter> { new SQLiteParameter("@Id", selectedRow.UTGInspectionId != 0 ? (object)selectedRow.UTGInspectionId : selectedRow.SyncId) };
                             DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
 
@@ -1983,7 +1989,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                         
                         //fetch a selected item measurement info
-                        string measurementQuery = selectedRow.UTGInspectionId != 0 ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id" : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id";
+                        string measurementQuery = selectedRow.UTGInspectionId != 0 ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)" : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                         var measurementParams = new List<SQLiteParameter> { new SQLiteParameter("@Id", selectedRow.UTGInspectionId != 0 ? (object)selectedRow.UTGInspectionId : selectedRow.SyncId) };
                         DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
 
@@ -2050,11 +2056,10 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     var NewRow = JsonConvert.DeserializeObject<APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections>(json);
 
                     // Determine correct query based on data availability
-                    bool byInspectionId = !selectedItem.UTGMeasurements.Any(m => m.UTGInspectionId != 0)
-                        || selectedItem.UTGInspectionId == 0;
+                    bool byInspectionId = selectedItem.UTGInspectionId != 0;
                     string measurementQuery = byInspectionId
-                        ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id"
-                        : "SELECT * FROM UTGMeasurement WHERE SyncId = @Id";
+                        ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)"
+                        : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     var measurementParams = new List<SQLiteParameter> { new SQLiteParameter("@Id", byInspectionId ? (object)selectedItem.UTGInspectionId : selectedItem.SyncId) };
 
                     DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
@@ -2123,11 +2128,10 @@ WHERE UTGInspectionId = @UTGInspectionId";
                     var NewRow = JsonConvert.DeserializeObject<APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections>(json);
 
                     // Determine correct query based on data availability
-                    bool byInspectionId = !selectedItem.UTGMeasurements.Any(m => m.UTGInspectionId != 0)
-                        || selectedItem.UTGInspectionId == 0;
+                    bool byInspectionId = selectedItem.UTGInspectionId != 0;
                     string measurementQuery = byInspectionId
-                        ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id"
-                        : "SELECT * FROM UTGMeasurement WHERE SyncId = @Id";
+                        ? "SELECT * FROM UTGMeasurement WHERE UTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)"
+                        : "SELECT * FROM UTGMeasurement WHERE LocalUTGInspectionId = @Id AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     var measurementParams = new List<SQLiteParameter> { new SQLiteParameter("@Id", byInspectionId ? (object)selectedItem.UTGInspectionId : selectedItem.SyncId) };
 
                     DataTable dataTable = DataAccess.GetDataTableParameterized(measurementQuery, measurementParams);
