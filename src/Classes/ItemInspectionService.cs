@@ -1085,7 +1085,7 @@ VALUES
                 else
                     activeItems = UTGInspectionItems.DisplayList
                         .Where(item => !IsItemSoftDeletedUTG(item) &&
-                                      (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
+                                      notSyncedIds.Contains(item.SyncId) &&
                                       item.SubcategoryId == 71)
                         .ToList();
 
@@ -2072,7 +2072,7 @@ VALUES
                 else
                     activeItems = PipeVisualInspection.DisplayList
                         .Where(item => !IsItemSoftDeletedPipingVisual(item) &&
-                                      (item.UTGInspectionId == 0 || notSyncedIds.Contains(item.SyncId)) &&
+                                      notSyncedIds.Contains(item.SyncId) &&
                                       item.SubcategoryId == 73)
                         .ToList();
 

@@ -461,7 +461,7 @@ public partial class OperationalDataForm : Window
                     {
                         var measurementParameters = new List<SQLiteParameter>
                         {
-                            new SQLiteParameter("@OperationalDataId",selectedRow.OperationalDataId),
+                            new SQLiteParameter("@OperationalDataId",newOperationalDataId),
                             new SQLiteParameter("@LocalOperationalDataId",LocalODId),
                             new SQLiteParameter("@ExtDiameter",measurement.ExtDiameter),
                             new SQLiteParameter("@TNominal", measurement.TNominal),

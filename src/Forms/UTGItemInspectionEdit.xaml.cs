@@ -906,7 +906,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
                                 List<SQLiteParameter> updateParameters = new List<SQLiteParameter>
                                 {
-                    new SQLiteParameter("@UTGInspectionId", measurement.UTGInspectionId),                    
+                    new SQLiteParameter("@UTGInspectionId", selectedRow.UTGInspectionId),                    
                     new SQLiteParameter("@PointNPosition", measurement.PointNPosition),
                     new SQLiteParameter("@Drawing", measurement.Drawing),
                     new SQLiteParameter("@CorrosionLoop", measurement.CorrosionLoop),

@@ -1403,6 +1403,8 @@ namespace VelteVel.UserControls
                             datasheetForm.Checker = 0;
                             datasheetForm.DataContext = DataContext;
                             datasheetForm.ShowDialog();
+                            DisplayList = FetchDataFromSQLiteForGrid();
+                            MyDataGrid.ItemsSource = DisplayList;
                         }
                     }
                     else
@@ -1463,6 +1465,8 @@ namespace VelteVel.UserControls
                         datasheetForm.Checker = 0;
                         datasheetForm.DataContext = DataContext;
                         datasheetForm.ShowDialog();
+                        DisplayList = FetchDataFromSQLiteForGrid();
+                        MyDataGrid.ItemsSource = DisplayList;
 
                     }
                 }
@@ -1482,7 +1486,11 @@ namespace VelteVel.UserControls
             bool isInternet = InternetChecker.CheckForInternetConnection();
             if (isInternet)
             {
-                if (MyDataGrid.SelectedItem != null)
+                if (IsUnsyedData)
+                {
+                    MyMessage.Show("Warning", "Please Sync data first", "OK");
+                }
+                else if (MyDataGrid.SelectedItem != null)
                 {
                     VelteVel.APIResponses.OperationalDataResponse.OperationalData opData = MyDataGrid.SelectedItem as VelteVel.APIResponses.OperationalDataResponse.OperationalData;
 

@@ -946,12 +946,13 @@ namespace VelteVel.UserControls
                     {
                         loadingGrid.Visibility = Visibility.Visible;
 
-                        // The grid is posted first, then the service calls are awaited one after
-                        // another in this order, and the rows and grid are reloaded from the
+                        // The unsynced rows are posted first and the grid right after, so the
+                        // grid's edits are the later copy; then the service calls are awaited one
+                        // after another in this order, and the rows and grid are reloaded from the
                         // server. An exception in one skips the rest and is reported by the catch
                         // below.
-                        await SavePipeItemsInspectionApi();
                         await ItemInspectionService.SendUnsyncedDataAsyncForPipeItem();
+                        await SavePipeItemsInspectionApi();
                         await ItemInspectionService.SendJsonDataAsyncOperationalData();
                         await ItemInspectionService.SendJsonDataAsyncUTGInspection();
                         await ItemInspectionService.SendJsonDataAsyncPipingVisual();

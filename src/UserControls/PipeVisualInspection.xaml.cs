@@ -1370,7 +1370,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
         }
 
         /// <summary>
-        /// Both branches do the same; the connection state does not change the copy. The JSON round
+        /// Online the copy is refused while records are not synced, as Edit is. The JSON round
         /// trip gives the form an independent object, so edits there do not reach the source row.
         /// The copy is not added to the grid here; RefreshDataGrid shows it only if the form stored
         /// it.
@@ -1383,7 +1383,11 @@ WHERE UTGInspectionId = @UTGInspectionId";
             if (VelteVel.Classes.InternetChecker.CheckForInternetConnection())
             {
                 // Get the selected row
-                if (MyDataGrid.SelectedItem != null)
+                if (syncStatus)
+                {
+                    VelteVel.Classes.MyMessage.Show("Warning", "Please Sync data first", "OK", 1);
+                }
+                else if (MyDataGrid.SelectedItem != null)
                 {
                     var selectedRow = MyDataGrid.SelectedItem as Pipe_Visual_Inspections;
 

@@ -2048,7 +2048,11 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
             if (InternetChecker.CheckForInternetConnection())
             {
-                if (MyDataGrid.SelectedItem != null)
+                if (IsSyncedCompleted)
+                {
+                    MyMessage.Show("Warning", "Please Sync data first", "OK", 1);
+                }
+                else if (MyDataGrid.SelectedItem != null)
                 {
                     APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections selectedItem = MyDataGrid.SelectedItem as APIResponses.UTG_Item_InspectionsResponse.UTG_Item_Inspections;
 

@@ -112,7 +112,8 @@ sealed class Store
         return o;
     }
 
-    /// <summary>Inserts or updates each element and replies one {SyncId, EntityId} per element (none for children).</summary>
+    /// <summary>Inserts or updates each element and replies one {SyncId, EntityId} per element (none for children).
+    /// A UTG record keeps the certificate number the store gave it; the number a client sends is not taken.</summary>
     public JsonArray Save(string name, JsonArray elements)
     {
         var r = Resources[name];
@@ -143,7 +144,7 @@ sealed class Store
             var entry = new JsonObject { ["SyncId"] = int.TryParse(Text(elem["SyncId"]), out int syncId) ? syncId : 0, ["EntityId"] = id };
             if (name == "Utg")
             {
-                if (Int(rec["CertId"]) <= 0) rec["CertId"] = certId > 0 ? certId : ++lastCertId;
+                rec["CertId"] = certId > 0 ? certId : ++lastCertId;
                 entry["AutoNumber"] = Int(rec["CertId"]);
             }
             if (name == "Pictures")
@@ -165,7 +166,7 @@ sealed class Store
             && (r.ScopeKey == null || Int(o[r.ScopeKey]) == Int(elem[r.ScopeKey])));
     }
 
-    // Nested children are upserted by their id (or SyncId when the id is 0); children not sent are kept.
+    // Nested children are upserted by their id (or SyncId when the id is 0; SyncId "0" marks a copy and is none); children not sent are kept.
     static void SaveChildren(Resource r, JsonObject rec, JsonObject elem, int parentId)
     {
         if (rec[r.ChildrenKey] is not JsonArray stored)
@@ -180,7 +181,7 @@ sealed class Store
             string syncId = Text(child["SyncId"]);
             var target = stored.OfType<JsonObject>().FirstOrDefault(o => childId > 0
                 ? Int(o[r.ChildIdKey]) == childId
-                : !string.IsNullOrEmpty(syncId) && Text(o["SyncId"]) == syncId);
+                : !string.IsNullOrEmpty(syncId) && syncId != "0" && Text(o["SyncId"]) == syncId);
             if (target == null)
             {
                 target = new JsonObject(Options) { [r.ChildIdKey] = ++r.LastChildId };
