@@ -267,7 +267,7 @@ namespace VelteVel.APIResponses
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
                         // Freezing makes the image read-only and usable from any thread.
-                        bitmap.Freeze();
+                        if (!bitmap.IsDownloading) bitmap.Freeze();
                     }
                     else if (File.Exists(PicturePath))
                     {
@@ -278,6 +278,10 @@ namespace VelteVel.APIResponses
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
                         bitmap.Freeze();
+                    }
+                    else
+                    {
+                        return null;
                     }
 
                     _bitmapImage = bitmap;
