@@ -20,7 +20,6 @@ namespace VelteVel.Classes
 
         public static async Task GetPipeItemsInspectionApiAsync()
         {
-            ClearDataBase.DeleteTable("Pipe_Item_Inspections");
             string apiUrl = Properties.Settings.Default.IP + "/api/PipeItemInspections/getPipeItemInspectionsForMobile?rigId=" + Validations.ComboRigID + "&jobNo=" + Validations.ComboJobID;
 
             using (HttpClient httpClient = new HttpClient())
@@ -30,6 +29,7 @@ namespace VelteVel.Classes
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
                     PipeItemInspectionResponse.Root inspectionData = JsonConvert.DeserializeObject<PipeItemInspectionResponse.Root>(responseContent);
+                    ClearDataBase.DeleteTable("Pipe_Item_Inspections");
 
                     if (inspectionData?.Pipe_Item_InspectionscsList != null)
                     {
@@ -101,23 +101,23 @@ namespace VelteVel.Classes
                                 new SQLiteParameter("@SubcategoryId", inspection.SubcategoryId),
                                 new SQLiteParameter("@WellId", inspection.WellId),
                                 new SQLiteParameter("@ServiceCategoriesId", inspection.ServiceCategoriesId),
-                                new SQLiteParameter("@LenghtInFeetText", inspection.LenghtInFeet),
-                                new SQLiteParameter("@RemWallthickText", inspection.RemWallthick),
-                                new SQLiteParameter("@ShoulWidth_CBORETHICKText", inspection.ShoulWidth_CBORETHICK),
-                                new SQLiteParameter("@DeptText", inspection.Dept),
-                                new SQLiteParameter("@DiameterText", inspection.Diameter),
-                                new SQLiteParameter("@BoxToolJointTongSpaceText", inspection.BoxToolJointTongSpace),
-                                new SQLiteParameter("@BoxToolJointBevelDiaText", inspection.BoxToolJointBevelDia),
-                                new SQLiteParameter("@BoxToolJointConnLengText", inspection.BoxToolJointConnLeng),
-                                new SQLiteParameter("@BoxODText", inspection.BoxOD),
-                                new SQLiteParameter("@IDText", inspection.ID),
-                                new SQLiteParameter("@PinToolJointTongSpaceText", inspection.PinToolJointTongSpace),
-                                new SQLiteParameter("@PinToolJointBevelDiaText", inspection.PinToolJointBevelDia),
-                                new SQLiteParameter("@PinToolJointConnLengthText", inspection.PinToolJointConnLength),
-                                new SQLiteParameter("@PinNoseDiaText", inspection.PinNoseDia),
-                                new SQLiteParameter("@PinCylDiaText", inspection.PinCylDia),
-                                new SQLiteParameter("@LeadText", inspection.Lead),
-                                new SQLiteParameter("@NecklengthText", inspection.Necklength),
+                                new SQLiteParameter("@LenghtInFeetText", inspection.LenghtInFeetText),
+                                new SQLiteParameter("@RemWallthickText", inspection.RemWallthickText),
+                                new SQLiteParameter("@ShoulWidth_CBORETHICKText", inspection.ShoulWidth_CBORETHICKText),
+                                new SQLiteParameter("@DeptText", inspection.DeptText),
+                                new SQLiteParameter("@DiameterText", inspection.DiameterText),
+                                new SQLiteParameter("@BoxToolJointTongSpaceText", inspection.BoxToolJointTongSpaceText),
+                                new SQLiteParameter("@BoxToolJointBevelDiaText", inspection.BoxToolJointBevelDiaText),
+                                new SQLiteParameter("@BoxToolJointConnLengText", inspection.BoxToolJointConnLengText),
+                                new SQLiteParameter("@BoxODText", inspection.BoxODText),
+                                new SQLiteParameter("@IDText", inspection.IDText),
+                                new SQLiteParameter("@PinToolJointTongSpaceText", inspection.PinToolJointTongSpaceText),
+                                new SQLiteParameter("@PinToolJointBevelDiaText", inspection.PinToolJointBevelDiaText),
+                                new SQLiteParameter("@PinToolJointConnLengthText", inspection.PinToolJointConnLengthText),
+                                new SQLiteParameter("@PinNoseDiaText", inspection.PinNoseDiaText),
+                                new SQLiteParameter("@PinCylDiaText", inspection.PinCylDiaText),
+                                new SQLiteParameter("@LeadText", inspection.LeadText),
+                                new SQLiteParameter("@NecklengthText", inspection.NecklengthText),
                                 new SQLiteParameter("@SyncId", inspection.SyncId),
                                 new SQLiteParameter("@CreatedOn", inspection.CreatedOn),
                                 new SQLiteParameter("@ModifiedOn", inspection.ModifiedOn),
@@ -146,9 +146,6 @@ namespace VelteVel.Classes
         public static int Number = 0;
         public static async Task UTG_Item_InspectionsApi()
         {
-            ClearDataBase.DeleteTable("UTGInspections");
-            ClearDataBase.DeleteTable("UTGMeasurement");
-            ClearDataBase.DeleteTable("UTG_InspectionItem_Pictures");
             Number = 0;
             string apiUrl = Properties.Settings.Default.IP + "/api/UTGItemInspections/getUTGItemInspections?rigId=" + Validations.ComboRigID + "&jobNo=" + Validations.ComboJobID;
 
@@ -159,6 +156,9 @@ namespace VelteVel.Classes
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
                     UTG_Item_InspectionsResponse.Root UTGData = JsonConvert.DeserializeObject<UTG_Item_InspectionsResponse.Root>(responseContent);
+                    ClearDataBase.DeleteTable("UTGInspections");
+                    ClearDataBase.DeleteTable("UTGMeasurement");
+                    ClearDataBase.DeleteTable("UTG_InspectionItem_Pictures");
 
                     if (UTGData != null && UTGData.UTG_Item_InspectionsList != null)
                     {
@@ -505,8 +505,6 @@ VALUES
 
         public static async Task GetOperationalDataApi()
         {
-            ClearDataBase.DeleteTable("OperationalData");
-            ClearDataBase.DeleteTable("OperationalDataMeasurement");
             Number = 0;
             string apiUrl = Properties.Settings.Default.IP + "/api/OperData/GetOperData";
 
@@ -517,6 +515,8 @@ VALUES
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
                     OperationalDataResponse.Root operDataResponse = JsonConvert.DeserializeObject<OperationalDataResponse.Root>(responseContent);
+                    ClearDataBase.DeleteTable("OperationalData");
+                    ClearDataBase.DeleteTable("OperationalDataMeasurement");
 
                     if (operDataResponse?.OperDataList != null)
                     {
@@ -648,10 +648,10 @@ VALUES
                             OperationalDataMeasurement = new ObservableCollection<OperationalDataResponse.OperationalDataMeasurement>()
                         };
 
-                        string measurementQuery = "SELECT * FROM OperationalDataMeasurement WHERE OperationalDataId = @OperationalDataId";
+                        string measurementQuery = "SELECT * FROM OperationalDataMeasurement WHERE LocalOperationalDataId = @LocalOperationalDataId";
                         var measurementParams = new List<SQLiteParameter>
                 {
-                    new SQLiteParameter("@OperationalDataId", inspection.OperationalDataId)
+                    new SQLiteParameter("@LocalOperationalDataId", row["LocalOperationalDataId"])
                 };
                         DataTable measurementTable = DataAccess.ExecuteSelectQuery(measurementQuery, measurementParams);
 
@@ -734,6 +734,10 @@ VALUES
                     if (response.IsSuccessStatusCode)
                     {
                         MyMessage.Show("Success", "Pipe Inspection Item Deleted Successfully!", "Done", 1);
+                    }
+                    else
+                    {
+                        throw new Exception(response.StatusCode + " - " + response.ReasonPhrase);
                     }
                 }
             }
@@ -1173,6 +1177,16 @@ VALUES
                       WHERE UTGInspectionId = @InspectionId AND (IsDeleted = 0 OR IsDeleted IS NULL)";
                     cmd.CommandText = query;
                     cmd.Parameters.AddWithValue("@InspectionId", inspectionId);
+                }
+                else
+                {
+                    query = @"SELECT SyncId, PictureId, PicturePath, Picture, UTGInspectionId, 
+                             ImageBase64, CreatedOn, ModifiedOn, ThumbnailPath, 
+                             CreatedById, ModifiedById, IsDeleted 
+                      FROM UTG_InspectionItem_Pictures 
+                      WHERE UTGItemMasterId = @SyncId AND (IsDeleted = 0 OR IsDeleted IS NULL)";
+                    cmd.CommandText = query;
+                    cmd.Parameters.AddWithValue("@SyncId", syncId);
                 }
 
                 using (var reader = cmd.ExecuteReader())
