@@ -9,8 +9,8 @@ namespace VelteVel.Classes
         public string FilePath { get; set; }
         public string Comments { get; set; }
         /// <summary>
-        /// Builds a new bitmap on every read. Returns null for an empty path or when loading
-        /// throws.
+        /// Builds a new bitmap on every read. Returns null for an empty path, a missing local
+        /// file or when loading throws.
         /// </summary>
         public BitmapImage BitmapImage
         {
@@ -30,7 +30,7 @@ namespace VelteVel.Classes
                         // kept open after loading.
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
-                        bitmap.Freeze(); // ensures image is usable across threads
+                        if (!bitmap.IsDownloading) bitmap.Freeze(); // ensures image is usable across threads
                     }
                     // ✅ Case 2: Local file path
                     else if (File.Exists(FilePath))
@@ -42,6 +42,10 @@ namespace VelteVel.Classes
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
                         bitmap.Freeze();
+                    }
+                    else
+                    {
+                        return null;
                     }
 
                     return bitmap;
