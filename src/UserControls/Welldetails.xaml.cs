@@ -40,7 +40,14 @@ namespace VelteVel.UserControls
         {
             syncLablColorChanged();
 
-            await GetAllWellsDetails();
+            try
+            {
+                await GetAllWellsDetails();
+            }
+            catch (Exception ex)
+            {
+                MyMessage.Show("Error", ex.Message, "Error");
+            }
         }
         public int WellId { get; set; }
         /// <summary>
@@ -70,7 +77,6 @@ namespace VelteVel.UserControls
                 // The whole local table is replaced by the server list for the selected rig, and
                 // every row written below is marked SYNCED, so local NOT SYNCED rows do not
                 // survive an online refresh.
-                ClearDataBase.DeleteTable("Well");
                 // Only the rig id goes to the server; the client selection is used just to fill
                 // the ClientName column.
                 string apiUrl = Properties.Settings.Default.IP + "/api/Well/getwellForMobile?rigId=" + rigId;
@@ -89,6 +95,7 @@ namespace VelteVel.UserControls
                         if (WellsData != null && WellsData.WellList != null)
                         {
                             allWells = WellsData.WellList;
+                            ClearDataBase.DeleteTable("Well");
 
                             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                             {
@@ -672,6 +679,7 @@ namespace VelteVel.UserControls
                             }
                         }
                         };
+                        SyncResponse savedWell = null;
                         using (HttpClient httpClient = new HttpClient())
                         {
 
@@ -690,10 +698,9 @@ namespace VelteVel.UserControls
                                 if (responseObject.Count > 0)
                                 {
                                     SyncResponse well = responseObject[0];
-                                    int entityId = well.EntityId;
                                     // Only the first entry of the response is used, since a single
                                     // well is sent.
-                                    UpdateWellIdInDatabase(well.SyncId, entityId);
+                                    savedWell = well;
                                 }
                                 MyMessage.Show("Success", "New Well Added Successfully!", "Ok");
                             }
@@ -725,6 +732,7 @@ namespace VelteVel.UserControls
                                 await command.ExecuteNonQueryAsync();
                             }
                         }
+                        if (savedWell != null) UpdateWellIdInDatabase(savedWell.SyncId, savedWell.EntityId);
 
                         // Clear fields and close popup
                         clearAll();
@@ -879,7 +887,7 @@ namespace VelteVel.UserControls
                 }
 
                 // Filter the well list based on the search text using a regular expression
-                var filteredWellNumbers = allWells.Where(well =>
+                var filteredWellNumbers = (allWells ?? Enumerable.Empty<WellList>()).Where(well =>
                     Regex.IsMatch(well.WellNUmber, Regex.Escape(searchText), RegexOptions.IgnoreCase) // Perform case-insensitive match
                 );
 
@@ -922,6 +930,7 @@ namespace VelteVel.UserControls
             }
             catch (Exception ex)
             {
+                loadingGrid.Visibility = Visibility.Hidden;
                 MessageBox.Show("Error: " + ex.Message);
             }
         }
@@ -982,8 +991,9 @@ namespace VelteVel.UserControls
             }
             catch (Exception ex)
             {
-                // Errors are written only to the console, so the button handler sees no failure.
+                // Errors are written to the console and rethrown, so the button handler skips the refresh.
                 Console.WriteLine("Error syncing data: " + ex.Message);
+                throw;
             }
         }
 
@@ -1009,7 +1019,7 @@ namespace VelteVel.UserControls
                 }
                 else
                 {
-                    MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
+                    throw new HttpRequestException($"{response.StatusCode} - {response.ReasonPhrase}");
                 }
             }
         }
