@@ -531,9 +531,6 @@ namespace VelteVel.Forms
         private async Task GetPipeItemsInspectionApi()
         {
 
-            // This runs before the request is sent. Whatever it removes is therefore gone even
-            // when the request fails, returns an error status or returns no list.
-            ClearDataBase.DeleteTable("Pipe_Item_Inspections");
             string apiUrl = Properties.Settings.Default.IP + "/api/PipeItemInspections/getPipeItemInspectionsForMobile?rigId=" + Validations.ComboRigID.ToString() + "&jobNo=" + Validations.ComboJobID.ToString();
             using (HttpClient httpClient = new HttpClient())
             {
@@ -542,6 +539,8 @@ namespace VelteVel.Forms
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
                     PipeItemInspectionResponse.Root InspectionData = JsonConvert.DeserializeObject<PipeItemInspectionResponse.Root>(responseContent);
+                    // The table is emptied only once the server has answered; a failed request keeps it.
+                    ClearDataBase.DeleteTable("Pipe_Item_Inspections");
 
                     // A null body or a missing list produces a message. An empty list inserts
                     // nothing and shows no message.

@@ -526,11 +526,10 @@ namespace VelteVel.UserControls
 
         private async Task GetPipeItemsInspectionApi()
         {
-            // Clears the local table before the request is sent. Every row is then rebuilt from
-            // the server response and stored as SYNCED. If the request fails or returns no list,
-            // the table stays empty. This runs only after SendJsonDataAsync has posted the local
-            // rows successfully.
-            ClearDataBase.DeleteTable("Pipe_Item_Inspections");
+            // Clears the local table once the server has answered. Every row is then rebuilt from
+            // the server response and stored as SYNCED. If the request fails the table is kept;
+            // if it returns no list, the table stays empty. This runs only after SendJsonDataAsync
+            // has posted the local rows successfully.
 
             string apiUrl = Properties.Settings.Default.IP + "/api/PipeItemInspections/getPipeItemInspectionsForMobile?rigId=" + Classes.Validations.ComboRigID.ToString() + "&jobNo=" + Classes.Validations.ComboJobID.ToString();
 
@@ -546,6 +545,7 @@ namespace VelteVel.UserControls
 
 
                     var InspectionData = JsonConvert.DeserializeObject<APIResponses.PipeItemInspectionResponse.Root>(responseContent);
+                    ClearDataBase.DeleteTable("Pipe_Item_Inspections");
 
                     if (InspectionData != null && InspectionData.Pipe_Item_InspectionscsList != null)
                     {
