@@ -175,7 +175,7 @@ MinThickness, Difference, CorrosionRate, RemainingLife, CreatedOn, ModifiedOn, C
             }
         }
 
-        // Issue 7 item 3: inspections saved offline (no server id) find their readings by
+        // Inspections saved offline (no server id) find their readings by
         // LocalUTGInspectionId = SyncId, not by UTGInspectionId = 0, which all of them share.
         [Fact]
         public void LocalUTGInspectionsGetOnlyTheirOwnReadings()
