@@ -395,9 +395,10 @@ public partial class OperationalDataForm : Window
         }
         catch (Exception ex)
         {
-            // Exceptions go only to the console. The caller cannot tell a failed send from a sent
-            // one.
+            // Exceptions are shown here; the caller cannot tell a failed send from a sent one, and
+            // the record stays saved locally.
             Console.WriteLine("Exception: " + ex.Message);
+            MyMessage.Show("Exception Error", ex.Message, "Error", 1);
         }
     }
 
@@ -531,10 +532,13 @@ public partial class OperationalDataForm : Window
                     {
                         // The SyncId test in the loop reads the parent, not the item, so an empty
                         // parent SyncId skips every measurement. Only items with OperationalDataId
-                        // 0 are visited.
+                        // 0 are visited. Each row is updated by its own LocalODMId; a new row
+                        // (LocalODMId 0) is inserted under the next SyncId.
                         var measurementParameters = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@SyncId", measurement.SyncId),
+                                new SQLiteParameter("@SyncId", measurement.LocalODMId == 0 ? syncIdMeasurement : measurement.SyncId),
+                                new SQLiteParameter("@LocalODMId", measurement.LocalODMId),
+                                new SQLiteParameter("@OperationalDataId", selectedRow.OperationalDataId),
                                 new SQLiteParameter("@LocalOperationalDataId", selectedRow.LocalOperationalDataId),
                                 new SQLiteParameter("@ExtDiameter", measurement.ExtDiameter),
                                 new SQLiteParameter("@TNominal", measurement.TNominal),
@@ -560,7 +564,13 @@ public partial class OperationalDataForm : Window
                                                         IsUpdated = @IsUpdated,
                                                         IsDeleted = @IsDeleted,
                                                         SyncId = @SyncId
-                                                    WHERE LocalOperationalDataId = @LocalOperationalDataId;";
+                                                    WHERE LocalODMId = @LocalODMId;";
+                        if (measurement.LocalODMId == 0)
+                        {
+                            insertMeasQuery = @"INSERT INTO OperationalDataMeasurement (OperationalDataId, LocalOperationalDataId, ExtDiameter, TNominal, TMinimum, CreatedBy, ModifiedBy, CreatedOn, ModifiedOn, SyncId, SyncStatus, IsUpdated, IsDeleted)
+                                                    VALUES (@OperationalDataId, @LocalOperationalDataId, @ExtDiameter, @TNominal, @TMinimum, @CreatedBy, @ModifiedBy, @CreatedOn, @ModifiedOn, @SyncId, @SyncStatus, @IsUpdated, @IsDeleted);";
+                            syncIdMeasurement = (long.Parse(syncIdMeasurement) + 1).ToString();
+                        }
                         DataAccess.ExecuteSQLParameterized(insertMeasQuery, measurementParameters);
                     }
                 }
@@ -872,8 +882,8 @@ public partial class OperationalDataForm : Window
                 // The local write happens before the request, so the record is in the database
                 // even if the send fails.
                 SaveLocally();
-                // SendJsonDataAsync catches its own exceptions, so this await never throws for a
-                // failed request. The spinner is hidden and the window closes either way.
+                // SendJsonDataAsync catches and shows its own exceptions, so this await never throws
+                // for a failed request. The spinner is hidden and the window closes either way.
                 await SendJsonDataAsync();
                 HideLoading();
                 Close();
@@ -944,6 +954,7 @@ public partial class OperationalDataForm : Window
                 string jsonData = JsonConvert.SerializeObject(idsObject);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 HttpResponseMessage response = await httpClient.PostAsync(apiUrl, content);
+                response.EnsureSuccessStatusCode();
             }
         }
         catch (Exception ex)
@@ -1147,7 +1158,10 @@ public partial class OperationalDataForm : Window
 
     private void NumericOnly_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
-        e.Handled = !IsTextNumeric(e.Text);
+        // The text as it reads after this keystroke, with a 0 after it so that a lone "-" or a
+        // trailing "." still parses while typing.
+        string text = sender is TextBox box ? box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text) : e.Text;
+        e.Handled = !IsTextNumeric(text + "0");
     }
 
     private void NumericOnly_Pasting(object sender, DataObjectPastingEventArgs e)
