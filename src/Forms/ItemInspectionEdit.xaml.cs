@@ -243,8 +243,8 @@ namespace VelteVel.Forms
                 // Only a 2xx status counts as success. The reload runs before the "Sent" message.
                 if (response.IsSuccessStatusCode)
                 {
-                    // If the reload throws, the "Sent" message is skipped and the exception goes
-                    // only to the console, even though the server has already accepted the POST.
+                    // If the reload throws, the "Sent" message is skipped and the catch below shows
+                    // the exception, even though the server has already accepted the POST.
                     await GetPipeItemsInspectionApi();
                     MyMessage.Show("Sent", "Data Sent to Server", "Done", 1);
                 }
@@ -255,8 +255,9 @@ namespace VelteVel.Forms
             }
             catch (Exception ex)
             {
-                // No message box is shown for exceptions here. The caller still closes the window.
+                // The caller still closes the window; the record is already saved locally.
                 Console.WriteLine("Exception: " + ex.Message);
+                MyMessage.Show("Exception Error", ex.Message, "Error", 1);
             }
         }
 
@@ -771,16 +772,17 @@ namespace VelteVel.Forms
         {
             try
             {
-                // When online, only the server is written to. The local table is refreshed
-                // afterwards from the server's data inside SendJsonDataAsync. When offline, only
-                // the local table is written.
+                // When online, the record is saved locally and then sent, so a failed send keeps it
+                // for the next sync. The local table is refreshed afterwards from the server's data
+                // inside SendJsonDataAsync. When offline, only the local table is written.
                 if (InternetChecker.CheckForInternetConnection())
                 {
                     loadingGrid.Visibility = Visibility.Visible;
+                    SaveLocally();
                     await SendJsonDataAsync();
                     loadingGrid.Visibility = Visibility.Collapsed;
                     // The window closes after the send whatever the outcome, because
-                    // SendJsonDataAsync catches all of its own exceptions.
+                    // SendJsonDataAsync catches and shows all of its own exceptions.
                     this.Close();
                 }
                 else
