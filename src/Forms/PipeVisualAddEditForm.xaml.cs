@@ -452,9 +452,9 @@ namespace VelteVel.Forms
                 string jsonPayload = JsonConvert.SerializeObject(payload);
                 StringContent content = new StringContent(jsonPayload, Encoding.UTF8, "application/json");
 
-                // A non-success status ends the method with nothing shown and ItemIdforImage
-                // unchanged, so the picture upload that follows uses selectedRow.UTGInspectionId.
-                // Exceptions, including network failures, are only written to the console.
+                // A non-success status or an empty reply is thrown, and exceptions, including
+                // network failures, are rethrown, so SavetoServer shows the error and skips the
+                // picture upload; the record stays saved locally as NOT SYNCED.
                 var response = await client.PostAsync(apiUrl, content);
              
                 if (response.IsSuccessStatusCode)
@@ -500,15 +500,19 @@ namespace VelteVel.Forms
                     }
                     else
                     {
-                        MyMessage.Show("Error", $"{response.StatusCode} - {response.ReasonPhrase}", "Error", 1);
+                        throw new Exception($"{response.StatusCode} - {response.ReasonPhrase}");
                        
                     }
+                }
+                else
+                {
+                    throw new Exception($"{response.StatusCode} - {response.ReasonPhrase}");
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"Exception: {ex.Message}");
-                // Log the exception.
+                throw;
             }
         }
 
@@ -880,7 +884,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
 
         /// <summary>
         /// The caller cannot await this method, and the form closes from here once saving finishes.
-        /// Exceptions are caught below and shown.
+        /// Exceptions are caught below and shown, and the form closes too.
         /// </summary>
         public async void SavetoServer()
         {
@@ -933,6 +937,8 @@ WHERE UTGInspectionId = @UTGInspectionId";
                 MyMessageBox.Checker = 1;
                 MyMessage.Show("Exception Error", Ex.Message, "Error", 1);
                 MyMessageBox.Checker = 0;
+                loadingGrid.Visibility = Visibility.Hidden;
+                Close();
             }
         }
 

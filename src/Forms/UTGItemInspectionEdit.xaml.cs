@@ -470,18 +470,19 @@ namespace VelteVel.Forms {
                     else {
                         // A reply with a success code but an empty or null list is still reported,
                         // showing that success code.
-                        MyMessage.Show("Error", response.StatusCode + " - " + response.ReasonPhrase, "Error", 1);
+                        throw new Exception(response.StatusCode + " - " + response.ReasonPhrase);
                     }
                 }
                 else {
 
-                    MyMessage.Show("Error", response.StatusCode + " - " + response.ReasonPhrase, "Error", 1);
+                    throw new Exception(response.StatusCode + " - " + response.ReasonPhrase);
                 }
             }
             catch (Exception ex) {
-                // Exceptions go only to the console. SavetoServer still uploads the images and
-                // shows "Data Sent" afterwards.
+                // Rethrown, so SavetoServer shows the error and skips the images and "Data Sent";
+                // the record stays saved locally as NOT SYNCED.
                 Console.WriteLine("Exception: " + ex.Message);
+                throw;
             }
         }
         private string GetNextSyncIdFromOperationalDataMeasurement(SQLiteConnection connection) {
@@ -1085,6 +1086,8 @@ WHERE UTGInspectionId = @UTGInspectionId";
                 MyMessageBox.Checker = 1;
                 MyMessage.Show("Exception Error", Ex.Message, "Error", 1);
                 MyMessageBox.Checker = 0;
+                loadingGrid.Visibility = Visibility.Collapsed;
+                Close();
             }
         }
         /// <summary>
