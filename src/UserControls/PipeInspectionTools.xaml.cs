@@ -98,11 +98,9 @@ namespace VelteVel.UserControls
 
             if (InternetChecker.CheckForInternetConnection())
             {
-                // The local table is emptied before the GET is sent, and rows come back only when
-                // the response parses. After a successful reload the table holds exactly the
-                // server's list, so any row still marked NOT SYNCED is gone. That is why every
-                // save or sync path ends in LoadInspectionDetails.
-                ClearDataBase.DeleteTable("DrillPipeInspectionTools");
+                // The SYNCED rows are replaced only once the response parses, so a failed request
+                // keeps the table, and rows still marked NOT SYNCED stay until the Sync button
+                // pushes them. Every save or sync path ends in LoadInspectionDetails.
 
 
                 string apiUrl = Properties.Settings.Default.IP + "/api/PipeInspectionTools/GetPipeInspectionToolsForMobile";
@@ -115,11 +113,11 @@ namespace VelteVel.UserControls
                         string responseContent = await response.Content.ReadAsStringAsync();
                         PipeInspectionToolsResponse.Root InspectionData = JsonConvert.DeserializeObject<PipeInspectionToolsResponse.Root>(responseContent);
 
-                        // A null body or a missing PipeInspectionToolList leaves the table empty,
-                        // since it was already cleared above.
+                        // A null body or a missing PipeInspectionToolList leaves the table as it was.
                         if (InspectionData != null && InspectionData.PipeInspectionToolList != null)
                         {
                             allInspectionList = InspectionData.PipeInspectionToolList;
+                            DataAccess.ExecuteSQLParameterized("DELETE FROM DrillPipeInspectionTools WHERE SyncStatus = @SyncStatus", new List<System.Data.SQLite.SQLiteParameter> { new System.Data.SQLite.SQLiteParameter("@SyncStatus", "SYNCED") });
 
                             using (var connection = new System.Data.SQLite.SQLiteConnection(DataAccess.Connection.ConnectionString))
                             {
@@ -188,7 +186,14 @@ namespace VelteVel.UserControls
         public async void LoadInspectionDetails()
         {
             syncLablColorChanged();
-            await GetAllPipeInspectionToolsDetails();
+            try
+            {
+                await GetAllPipeInspectionToolsDetails();
+            }
+            catch (Exception ex)
+            {
+                MyMessage.Show("Exception Error", ex.Message, "Error", MyMessage.MessageType.error);
+            }
         }
 
         /// <summary>
@@ -543,9 +548,9 @@ namespace VelteVel.UserControls
 
                     var existingSyncId = inspectionSyncId;
 
-                    // When online the edit is only POSTed. The local row is rewritten by the
-                    // LoadInspectionDetails reload further down, which replaces the table with the
-                    // server's list.
+                    // When online the edit is only POSTed and the local row marked SYNCED. It is
+                    // rewritten by the LoadInspectionDetails reload further down, which replaces the
+                    // SYNCED rows with the server's list.
                     if (InternetChecker.CheckForInternetConnection())
                     {
                         var InspectionData = new
@@ -579,6 +584,7 @@ namespace VelteVel.UserControls
                             {
                                 // The label is recomputed from the local table, which the reload
                                 // below replaces with the server's list.
+                                DataAccess.ExecuteSQLParameterized("UPDATE DrillPipeInspectionTools SET SyncStatus = @SyncStatus WHERE SyncId = @SyncId", new List<System.Data.SQLite.SQLiteParameter> { new System.Data.SQLite.SQLiteParameter("@SyncStatus", "SYNCED"), new System.Data.SQLite.SQLiteParameter("@SyncId", existingSyncId) });
                                 syncLablColorChanged();
                                 MyMessage.Show("Success", "Inspection Updated Successfully!", "Ok", VelteVel.Classes.MyMessage.MessageType.success);
                             }
@@ -955,8 +961,8 @@ namespace VelteVel.UserControls
                     {
                         InspectionData = notSyncedInspectionTools
                     };
-                    // SyncStatus is not updated here. The rows become SYNCED only when the reload
-                    // after the sync replaces the table with the server's list.
+                    // A successful post marks the rows SYNCED, and the reload after the sync then
+                    // replaces them with the server's list.
                     await SyncDataWithServer(InspectionToolData);
                     
                     syncLablColorChanged();
@@ -968,9 +974,8 @@ namespace VelteVel.UserControls
             }
             catch (Exception ex)
             {
-                // Errors here go only to the console, so the user sees no message if reading or
-                // posting fails.
                 Console.WriteLine("Error syncing data: " + ex.Message);
+                MyMessage.Show("Exception Error", "Error syncing data: " + ex.Message, "Error", MyMessage.MessageType.error);
             }
         }
 
@@ -990,6 +995,7 @@ namespace VelteVel.UserControls
 
                 if (response.IsSuccessStatusCode)
                 {
+                    DataAccess.ExecuteSQLParameterized("UPDATE DrillPipeInspectionTools SET SyncStatus = @SyncStatus WHERE SyncStatus = @NotSynced", new List<System.Data.SQLite.SQLiteParameter> { new System.Data.SQLite.SQLiteParameter("@SyncStatus", "SYNCED"), new System.Data.SQLite.SQLiteParameter("@NotSynced", "NOT SYNCED") });
                     syncLablColorChanged();
                     VelteVel.Classes.MyMessage.Show("Success", "Data synced successfully!", "Ok", VelteVel.Classes.MyMessage.MessageType.success);
                 }
