@@ -526,8 +526,7 @@ namespace VelteVel.UserControls
                             // SyncResponse.SyncId is also passed to the int parameter of
                             // UpdateExItemIdInDatabase, so this call binds to the int overload of
                             // UpdateOperationalIdInDatabaseAsync. That overload also writes the
-                            // new id into OperationalDataMeasurement rows whose SyncId equals this
-                            // value.
+                            // new id into the record's own OperationalDataMeasurement rows.
                             await UpdateOperationalIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
 
                             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
@@ -654,7 +653,7 @@ namespace VelteVel.UserControls
                         command.Parameters.AddWithValue("@syncid", syncid);
                         await command.ExecuteNonQueryAsync();
                     }
-                    string updateMeasurementQuery = "UPDATE OperationalDataMeasurement SET OperationalDataId = @entityId WHERE SyncId = @syncid";
+                    string updateMeasurementQuery = "UPDATE OperationalDataMeasurement SET OperationalDataId = @entityId WHERE LocalOperationalDataId = (SELECT LocalOperationalDataId FROM OperationalData WHERE SyncId = @syncid)";
                     using (var command = new SQLiteCommand(updateMeasurementQuery, connection))
                     {
                         command.Parameters.AddWithValue("@entityId", entityId);
@@ -974,7 +973,8 @@ namespace VelteVel.UserControls
         }
 
         /// <summary>
-        /// Only rows that carry a server id are sent, one request per row.
+        /// Only rows that carry a server id are sent, one request per row. A refused delete throws,
+        /// which aborts the sync.
         /// </summary>
         private async Task DeleteSoftDeletedRecordsFromServer(List<VelteVel.APIResponses.OperationalDataResponse.OperationalData> softDeletedItems)
         {
@@ -989,7 +989,8 @@ namespace VelteVel.UserControls
                     foreach (var item in itemsToDeleteFromServer)
                     {
                         List<int> inspectionIds = new List<int> { item.OperationalDataId };
-                        await DeleteRecordFromServer(inspectionIds);
+                        if (!await DeleteRecordFromServer(inspectionIds))
+                            throw new Exception("Error deleting records from server: the server refused to delete Operational Data " + item.OperationalDataId);
                     }
                 }
             }
@@ -1057,8 +1058,11 @@ namespace VelteVel.UserControls
                     MyMessage.Show("No Internet", "Data Updated Locally, Sync after Internet Connected! ", "Error");
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                loadingGrid.Visibility = Visibility.Collapsed;
+                MyMessage.Show("Exception", ex.Message, "Error");
+            }
         }
 
         /// <summary>
