@@ -971,7 +971,7 @@ namespace VelteVel.UserControls
             }
             catch (Exception ex)
             {
-
+                loadingGrid.Visibility = Visibility.Hidden;
                 Classes.MyMessage.Show("Exception", ex.Message, "Error");
             }
 

@@ -605,8 +605,10 @@ namespace VelteVel.UserControls
                     MyMessage.Show("No Internet", $"Data Updated Locally, Sync after Internet Connected! ", "Error", 1);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                loadingGrid.Visibility = Visibility.Collapsed;
+                MyMessage.Show("Exception", ex.Message, "Error", 1);
             }
         }
         /// <summary>
@@ -799,9 +801,9 @@ WHERE UTGInspectionId = @UTGInspectionId";
                             DisplayList = FetchDataFromSQLiteForGrid();
                             MyDataGrid.ItemsSource = DisplayList;
                             lblSync.Content = "Synced Items : "
-                            + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SyncStatus='SYNCED'").ToString()
+                            + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId=73 AND SyncStatus='SYNCED'").ToString()
                             + " of "
-                            + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections").ToString();
+                            + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId=73").ToString();
                         }
                     }
                     catch (Exception)
@@ -824,9 +826,9 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         DisplayList = FetchDataFromSQLiteForGrid();
                         MyDataGrid.ItemsSource = DisplayList;
                         lblSync.Content = "Synced Items : "
-                        + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SyncStatus='SYNCED'").ToString()
+                        + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId=73 AND SyncStatus='SYNCED'").ToString()
                         + " of "
-                        + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections").ToString();
+                        + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId=73").ToString();
 
                     }
                 }
@@ -1896,9 +1898,9 @@ WHERE pic.SyncStatus = 'NOT SYNCED' AND ins.SubcategoryId = 73";
                 await InventoryItemInspections();  // Reload Inventory Data
                 syncLablColorChanged();
                 lblSync.Content = "Synced Items : "
-               + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId = 71 AND SyncStatus='SYNCED'").ToString()
+               + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId = 73 AND SyncStatus='SYNCED'").ToString()
                + " of "
-               + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId = 71").ToString();
+               + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId = 73").ToString();
             }
             catch (Exception)
             {
@@ -2250,7 +2252,8 @@ public async Task SyncSoftDeletedPicturesAsyncPipingVisual()
                 foreach (var item in itemsToDeleteFromServer)
                 {
                     var ids = new List<int> { item.UTGInspectionId };
-                    await DeleteRecordFromServerPV(ids);
+                    if (!await DeleteRecordFromServerPV(ids))
+                        throw new Exception($"Error deleting records from server: the server refused to delete inspection {item.UTGInspectionId}");
                 }
             }
         }

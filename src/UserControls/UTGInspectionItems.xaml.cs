@@ -1161,7 +1161,7 @@ namespace VelteVel.UserControls
         /// <summary>
         /// Edits are written to SQLite first, so they survive if a network call fails. The uploads
         /// then run in sequence, followed by a fresh download and a refresh. loadingGrid is hidden
-        /// only at the end of the online path.
+        /// at the end of the online path, or by the catch when a call throws.
         /// </summary>
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
@@ -1191,6 +1191,7 @@ namespace VelteVel.UserControls
             }
             catch (Exception ex)
             {
+                loadingGrid.Visibility = Visibility.Collapsed;
                 MyMessage.Show("Exception", ex.Message, "Error", 1);
             }
         }
@@ -1409,7 +1410,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                             edit.ShowDialog();
                             DisplayList = FetchDataFromSQLiteForGrid();
                             MyDataGrid.ItemsSource = DisplayList;
-                            lblSync.Content = "Synced Items : " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SyncStatus='SYNCED'").ToString() + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections").ToString();
+                            lblSync.Content = "Synced Items : " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId= 71 AND SyncStatus='SYNCED'").ToString() + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId= 71").ToString();
                         }
                     }
                     catch (Exception)
@@ -1435,7 +1436,7 @@ WHERE UTGInspectionId = @UTGInspectionId";
                         edit.ShowDialog();
                         DisplayList = FetchDataFromSQLiteForGrid();
                         MyDataGrid.ItemsSource = DisplayList;
-                        lblSync.Content = "Synced Items : " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SyncStatus='SYNCED'").ToString() + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections").ToString();
+                        lblSync.Content = "Synced Items : " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId= 71 AND SyncStatus='SYNCED'").ToString() + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from UTGInspections Where SubCategoryId= 71").ToString();
                     }
                 }
                 catch (Exception)
